@@ -1,0 +1,63 @@
+using System;
+using System.Threading.Tasks;
+using Acr.Settings;
+using Telralia.Core.WebClient;
+using MvvmCross.Platform;
+using MvvmCross.Core.ViewModels;
+using System.Windows.Input;
+
+namespace Telralia.Core.Services
+{
+    public interface IDeviceTokenService
+    {
+        void SendToken(string userId);
+    }
+
+    public class DeviceTokenService
+        : IDeviceTokenService
+    {
+        private bool _settingToken;
+        private MvxAsyncCommand<string> _sendDeviceTokenCommand;
+
+        public DeviceTokenService()
+        { }
+
+        public void SendToken(string userId)
+        {
+            SendDeviceTokenCommand.Execute(userId);
+        }
+
+        public ICommand SendDeviceTokenCommand
+        {
+            get
+            {
+                _sendDeviceTokenCommand = _sendDeviceTokenCommand ??
+                    new MvxAsyncCommand<string>(DoSendDeviceTokenCommandAsync);
+
+                return _sendDeviceTokenCommand;
+            }
+        }
+
+        private async Task DoSendDeviceTokenCommandAsync(string userId)
+        {
+            // Drops calls made while a send is in flight, so the same token is not posted twice.
+            if (_settingToken) return;
+
+            var settings = Mvx.Resolve<ISettings>();
+            var token = settings.Get<string>("DeviceToken", null);
+            // With no stored token, whether never registered or already sent, there is nothing to
+            // send.
+            if (string.IsNullOrEmpty(token)) return;
+            _settingToken = true;
+
+            var webClient = Mvx.Resolve<IWebClient>();
+            webClient.Settings = new WebClientSettings("https://shop.example/Application/Member/Actions/AddDeviceToken.php?");
+            // Token and member id go into the query string unescaped.
+            await webClient.MakeGetRequestForObjectAsync<bool>(string.Format("DeviceToken={0}&MemberID={1}", token, userId));
+            // The token is removed only after the request completes; if it throws, the token stays
+            // and _settingToken stays true, so later calls return early.
+            settings.Remove("DeviceToken");
+            _settingToken = false;
+        }
+    }
+}

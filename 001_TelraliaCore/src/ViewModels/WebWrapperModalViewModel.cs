@@ -1,0 +1,24 @@
+using Telralia.Core.Services;
+using Telralia.Core.Settings;
+using Telralia.Core.Utils;
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
+using Newtonsoft.Json;
+using Telrotec.Settings.Core;
+using MvvmCross.Plugin.Messenger;
+
+namespace Telralia.Core.ViewModels
+{    
+    /// <summary>
+    /// Adds nothing to WebWrapperViewModel. A separate type lets the modal page be registered and
+    /// presented on its own while sharing all its behaviour.
+    /// </summary>
+    public class WebWrapperModalViewModel : WebWrapperViewModel
+    {
+        public WebWrapperModalViewModel(IQRScannerService scannerService, IAppSettings appSettings, ISettings settings, IBurgerMenuService burgerMenuService, IWebviewService webviewService, IMvxMessenger messenger, ISessionHandler sessionHandler, MvvmCross.Navigation.IMvxNavigationService navigationService)
+            : base(scannerService, appSettings, settings, burgerMenuService, webviewService, messenger, sessionHandler, navigationService)
+        {
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using Telralia.Core.Services;
+using Telralia.Droid.Custom;
+using MvvmCross.Platform;
+using Telrotec.MvvmCross.Plugins.PushNotification;
+
+namespace Telralia.Droid.Services
+{
+    public class PushNoticationHandler : IPushNoticationHandler
+    {
+		/// <summary>
+		/// Must run after the push plugin is loaded, or Resolve finds no IPushNotification.
+		/// </summary>
+		public void Setup()
+		{
+			var pushNotificaitonPlugin = Mvx.Resolve<IPushNotification>();
+			pushNotificaitonPlugin.PushNotificationReceivedHandler = new CustomPushNotificationReceivedHandler();
+
+			Console.WriteLine("Push notification handler setup completed.");
+		}
+    }
+}
