@@ -1,9 +1,8 @@
 using Telralia.Core.Settings;
-using MvvmCross.Commands;
-using MvvmCross.IoC;
-using MvvmCross.Navigation;
-using MvvmCross.Plugin.Messenger;
-using MvvmCross.ViewModels;
+using MvvmCross.Platform;
+using MvvmCross.Platform.IoC;
+using MvvmCross.Core.Navigation;
+using MvvmCross.Core.ViewModels;
 
 namespace Telralia.Core
 {

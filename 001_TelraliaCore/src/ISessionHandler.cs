@@ -1,5 +1,3 @@
-using MvvmCross.Commands;
-using MvvmCross.ViewModels;
 using Telrotec.Settings.Core;
 using Telralia.Core.Utils;
 

@@ -1,8 +1,7 @@
 using System;
 using System.Net;
 using System.Windows.Input;
-using MvvmCross.Commands;
-using MvvmCross.ViewModels;
+using MvvmCross.Core.ViewModels;
 using Telrotec.Settings.Core;
 using Telralia.Core.Utils;
 using System.Threading.Tasks;
@@ -21,8 +20,8 @@ namespace Telralia.Core
 
         public SessionHandler()
         {
-            this._settings = MvvmCross.Mvx.IoCProvider.Resolve<ISettings>();
-            this._webClient = MvvmCross.Mvx.IoCProvider.Resolve<WebClient.IWebClient>();
+            this._settings = MvvmCross.Platform.Mvx.IoCProvider.Resolve<ISettings>();
+            this._webClient = MvvmCross.Platform.Mvx.IoCProvider.Resolve<WebClient.IWebClient>();
         }
 
         private string _landscapeURL;

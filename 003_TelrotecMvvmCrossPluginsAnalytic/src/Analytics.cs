@@ -239,7 +239,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 // ones are posted as the object itself.
                 if (item.PublicServerOnly)
                 {
-                    var response = await _restService.PostAsync<string>(url, content).ConfigureAwait(false);
+                    var response = await _restService.MakePostRequestForObject<string>(url, content).ConfigureAwait(false);
                     responseString = response.ToString();
                 }
 
@@ -250,7 +250,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
 
                 else if (item.PrivateServerOnly)
                 {
-                    var result = await _restService.PostAsync<PrivateResponseObject>(url, item).ConfigureAwait(false);
+                    var result = await _restService.MakePostRequestForObject<PrivateResponseObject>(url, item).ConfigureAwait(false);
                     responseString = result.ToString(); // success=False, message=, exceptionMessage=
                 }
 

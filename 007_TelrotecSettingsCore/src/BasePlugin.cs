@@ -1,5 +1,5 @@
-using MvvmCross;
-using MvvmCross.Plugin;
+using MvvmCross.Platform;
+using MvvmCross.Platform.Plugins;
 
 namespace Telrotec.Settings.Core
 {

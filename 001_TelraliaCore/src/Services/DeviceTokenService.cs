@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Acr.Settings;
+using Telrotec.Settings.Core;
 using Telralia.Core.WebClient;
 using MvvmCross.Platform;
 using MvvmCross.Core.ViewModels;

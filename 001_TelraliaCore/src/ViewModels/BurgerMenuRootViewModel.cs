@@ -1,6 +1,6 @@
 using Telralia.Core.Settings;
 using Telralia.Core.Utils;
-using MvvmCross.ViewModels;
+using MvvmCross.Core.ViewModels;
 
 namespace Telralia.Core.ViewModels
 {

@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 using Telralia.Core.Services;
 using Telralia.Core.Settings;
 using Telralia.Core.Utils;
-using MvvmCross.ViewModels;
-using MvvmCross.Navigation;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Core.Navigation;
 using System.Linq;
 using System.Drawing;
 using Telralia.Core.WebClient;
@@ -20,13 +20,13 @@ namespace Telralia.Core.ViewModels
         private readonly Services.IBurgerMenuService _burgerMenuService;
         private readonly Services.IWebviewService _webviewService;
         private readonly ISessionHandler _sessionHandler;
-        private readonly MvvmCross.Navigation.IMvxNavigationService _navigationService;
+        private readonly MvvmCross.Core.Navigation.IMvxNavigationService _navigationService;
 
         private string _url;
         private bool _isRefreshing;
         private bool _isLoading;
 
-        public BurgerMenuViewModel (Services.IBurgerMenuService burgerMenuService, Services.IWebviewService webviewService, ISessionHandler sessionHandler, MvvmCross.Navigation.IMvxNavigationService navigationService)
+        public BurgerMenuViewModel (Services.IBurgerMenuService burgerMenuService, Services.IWebviewService webviewService, ISessionHandler sessionHandler, MvvmCross.Core.Navigation.IMvxNavigationService navigationService)
         {
             _burgerMenuService = burgerMenuService;
             _webviewService = webviewService;
@@ -136,7 +136,7 @@ namespace Telralia.Core.ViewModels
                     
                     if (linkType.Equals("normal")){
                        Task<bool> result = _navigationService.Navigate<ViewModels.WebWrapperViewModel, IMvxBundle>(bundle, clearBundle);
-                       MvvmCross.ViewModels.MvxNotifyTask.Create(result, onException: null);
+                       MvvmCross.Core.ViewModels.MvxNotifyTask.Create(result, onException: null);
 
 					} else if (linkType.Equals("flush") || linkType.Equals("left-button-menu"))
 					{
@@ -148,13 +148,13 @@ namespace Telralia.Core.ViewModels
 						}
 
                         Task<bool> result = _navigationService.Navigate<ViewModels.WebWrapperViewModel, IMvxBundle>(bundle, clearBundle);
-                        MvvmCross.ViewModels.MvxNotifyTask.Create(result, onException: null);
+                        MvvmCross.Core.ViewModels.MvxNotifyTask.Create(result, onException: null);
 					} else if (linkType.Equals("modal")){
 
 						// Modal pages get the "modal" flag and no ClearStack hint.
 						bundle.Data.Add("modal", true.ToString());
                         Task<bool> result = _navigationService.Navigate<ViewModels.WebWrapperViewModel, IMvxBundle>(bundle, null);
-                        MvvmCross.ViewModels.MvxNotifyTask.Create(result, onException: null);
+                        MvvmCross.Core.ViewModels.MvxNotifyTask.Create(result, onException: null);
 					}
 
 					// The menu closes for any typed link other than scanner, including

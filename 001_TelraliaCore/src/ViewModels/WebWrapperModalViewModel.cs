@@ -1,12 +1,9 @@
 using Telralia.Core.Services;
 using Telralia.Core.Settings;
 using Telralia.Core.Utils;
-using MvvmCross.Commands;
-using MvvmCross.Navigation;
-using MvvmCross.ViewModels;
 using Newtonsoft.Json;
 using Telrotec.Settings.Core;
-using MvvmCross.Plugin.Messenger;
+using MvvmCross.Plugins.Messenger;
 
 namespace Telralia.Core.ViewModels
 {    
@@ -16,7 +13,7 @@ namespace Telralia.Core.ViewModels
     /// </summary>
     public class WebWrapperModalViewModel : WebWrapperViewModel
     {
-        public WebWrapperModalViewModel(IQRScannerService scannerService, IAppSettings appSettings, ISettings settings, IBurgerMenuService burgerMenuService, IWebviewService webviewService, IMvxMessenger messenger, ISessionHandler sessionHandler, MvvmCross.Navigation.IMvxNavigationService navigationService)
+        public WebWrapperModalViewModel(IQRScannerService scannerService, IAppSettings appSettings, ISettings settings, IBurgerMenuService burgerMenuService, IWebviewService webviewService, IMvxMessenger messenger, ISessionHandler sessionHandler, MvvmCross.Core.Navigation.IMvxNavigationService navigationService)
             : base(scannerService, appSettings, settings, burgerMenuService, webviewService, messenger, sessionHandler, navigationService)
         {
         }

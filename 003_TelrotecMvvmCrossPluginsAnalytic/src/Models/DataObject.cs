@@ -26,6 +26,11 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Models
 
         public bool PrivateServerOnly { get; set; }
 
+        /// <summary>
+        /// Every record not kept for the private server goes out as public form fields.
+        /// </summary>
+        public bool PublicServerOnly => !PrivateServerOnly;
+
         public KeyValuePair<string, string> TimeStamp
         {
             get

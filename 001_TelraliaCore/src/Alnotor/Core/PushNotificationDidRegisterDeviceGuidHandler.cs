@@ -1,6 +1,6 @@
 using Telrotec.MvvmCross.Plugins.PushNotification;
 using MvvmCross.Platform;
-using Acr.Settings;
+using Telrotec.Settings.Core;
 
 namespace Alnotor.Core
 {
