@@ -72,7 +72,9 @@ namespace Telralia.Core.WebClient
                 throw new InvalidOperationException("Settings object is not set on TelrotecWebClient");
             }
 
-            _httpClient.Timeout = Settings.TimeOut;
+            // HttpClient refuses a new timeout once it has sent a request, so only a change is set.
+            if (_httpClient.Timeout != Settings.TimeOut)
+                _httpClient.Timeout = Settings.TimeOut;
 
             WebClientResult<T> result = null;
             try
@@ -149,7 +151,8 @@ namespace Telralia.Core.WebClient
 
         void Log (string value)
         {
-            if (!Settings.Verbose)
+            // Also called before the Settings check, so a missing Settings logs nothing here.
+            if (Settings == null || !Settings.Verbose)
                 return;
         }
     }
