@@ -26,7 +26,10 @@ namespace Telralia.Core
             Mvx.IoCProvider.RegisterType<WebClient.IWebClient, WebClient.WebClient>();
             Mvx.IoCProvider.RegisterSingleton<ISessionHandler>(() => new SessionHandler());
 
-            RegisterCustomAppStart<AlvitraAppStart>();
+            // The menu view model is shared: every resolve gets the one instance, built on first use.
+            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ViewModels.IBurgerMenuViewModel, ViewModels.BurgerMenuViewModel>();
+            // The top-level start also registers for push and installs the push handler.
+            RegisterCustomAppStart<Telralia.Core.AlvitraAppStart>();
         }
 
         public class AlvitraAppStart : MvxAppStart

@@ -42,6 +42,7 @@ namespace MvvmCross.Platform.IoC
         void RegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class;
         void RegisterSingleton(Type type, Func<object> constructor);
         void ConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface;
+        void LazyConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface;
         T IoCConstruct<T>() where T : class;
         object IoCConstruct(Type type);
     }
@@ -95,6 +96,9 @@ namespace MvvmCross.Platform.IoC
 
         public void ConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface
             => RegisterSingleton<TInterface>(IoCConstruct<TType>());
+
+        public void LazyConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface
+            => RegisterSingleton<TInterface>(() => IoCConstruct<TType>());
 
         public T IoCConstruct<T>() where T : class => (T)IoCConstruct(typeof(T));
 
