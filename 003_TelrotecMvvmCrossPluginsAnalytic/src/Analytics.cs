@@ -240,7 +240,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 if (item.PublicServerOnly)
                 {
                     var response = await _restService.MakePostRequestForObject<string>(url, content).ConfigureAwait(false);
-                    responseString = response.ToString();
+                    responseString = response?.ToString();
                 }
 
 
@@ -251,7 +251,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 else if (item.PrivateServerOnly)
                 {
                     var result = await _restService.MakePostRequestForObject<PrivateResponseObject>(url, item).ConfigureAwait(false);
-                    responseString = result.ToString(); // success=False, message=, exceptionMessage=
+                    responseString = result?.ToString(); // success=False, message=, exceptionMessage=
                 }
 
                 #endregion

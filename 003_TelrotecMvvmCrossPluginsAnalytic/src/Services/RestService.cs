@@ -27,8 +27,8 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Services
         public string BaseUrl { get; set; }
 
         /// <summary>
-        /// Posts form data to the url as given, without BaseUrl; the body is read but the result is
-        /// always default(T).
+        /// Posts form data to the url as given, without BaseUrl; the body is returned parsed (see
+        /// ParseBody).
         /// </summary>
         public async Task<T> MakePostRequestForObject<T>(string url, FormUrlEncodedContent encodedString)
         {
@@ -39,6 +39,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Services
 				var response = await _httpClient.PostAsync (url, encodedString).ConfigureAwait (false);
 
 				var responseBody = await response.Content.ReadAsStringAsync ().ConfigureAwait (false);
+				result = ParseBody<T>(responseBody);
 			}catch(Exception exception){
 				
 				// Rethrowing the caught variable resets the exception's stack trace to this line.
@@ -104,8 +105,8 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Services
                         break;
                 }
 
-                // The body is read but not deserialized, so callers always receive default(T).
                 var responseBody = await response.Content.ReadAsStringAsync();
+                result = ParseBody<T>(responseBody);
             }
             catch (Exception exception)
             {
@@ -113,6 +114,25 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Services
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// A string T gets the body as is; any other T the body read as JSON, or default(T) when
+        /// the body is empty or not JSON of that type.
+        /// </summary>
+        private static T ParseBody<T>(string responseBody)
+        {
+            if (typeof(T) == typeof(string))
+                return (T)(object)responseBody;
+
+            try
+            {
+                return string.IsNullOrEmpty(responseBody) ? default(T) : JsonConvert.DeserializeObject<T>(responseBody);
+            }
+            catch (JsonException)
+            {
+                return default(T);
+            }
         }
     }
 }
