@@ -409,12 +409,16 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
 
         public virtual void RegisterCommandsForTracking(List<ICommand> commands)
         {
-            throw new NotImplementedException();
+            commands.ForEach(RegisterCommandForTracking);
         }
 
+        /// <summary>
+        /// ICommand's only event is CanExecuteChanged, so each time it is raised one hit is
+        /// recorded.
+        /// </summary>
         public virtual void RegisterCommandForTracking(ICommand command)
         {
-            throw new NotImplementedException();
+            command.CanExecuteChanged += AnalyticsCommandEventHandler;
         }
 
         #endregion
@@ -425,12 +429,16 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         {
             if(!Configuration.TrackingEnabled)
                 return;
+
+            TrackEvent(sender, "property", "changed", e.PropertyName, 0);
         }
 
         public virtual void AnalyticsCommandEventHandler(object sender, EventArgs e)
         {
             if (!Configuration.TrackingEnabled)
                 return;
+
+            TrackCommand(sender, "command", "canexecutechanged", sender == null ? "null" : sender.GetType().Name);
         }
 
         #endregion
