@@ -142,8 +142,8 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         }
 
         /// <summary>
-        /// Posts every queued record to the private server first and then to the analytics service,
-        /// each as enabled in Configuration.
+        /// Posts every queued record to the private server first and then, less the records kept
+        /// for the private server, to the analytics service, each as enabled in Configuration.
         /// </summary>
         private async Task SendAll()
         {
@@ -195,7 +195,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 {
                 }
 
-                success = await Send(list, googleUrl).ConfigureAwait(false);
+                success = await Send(list.Where(x => x.PublicServerOnly).ToList(), googleUrl).ConfigureAwait(false);
 
                 if (VerboseDebug)
                 {
@@ -218,8 +218,8 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         }
 
         /// <summary>
-        /// Posts each record to url one by one; a record goes out only if it is marked
-        /// PublicServerOnly or PrivateServerOnly, and others are skipped.
+        /// Posts each record to url one by one: public records as form fields, records kept for the
+        /// private server as the object itself.
         /// </summary>
         private async Task<bool> Send(List<DataObject> data, string url)
         {
