@@ -25,27 +25,28 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
     public class Compression
     {
         /// <summary>
-        /// Runs gzip over UTF-8 bytes of str in the given mode and returns the result as UTF-8
-        /// text.
+        /// Compress runs gzip over the UTF-8 bytes of str and returns them as Base64 text;
+        /// Decompress takes that Base64 text and returns the original string.
         /// </summary>
         public static string Zip(string str, System.IO.Compression.CompressionMode compressionMode)
         {
-            var bytes = System.Text.Encoding.UTF8.GetBytes(str);
+            var compress = compressionMode == System.IO.Compression.CompressionMode.Compress;
+            var bytes = compress ? System.Text.Encoding.UTF8.GetBytes(str) : Convert.FromBase64String(str);
 
             using (var msi = new System.IO.MemoryStream(bytes))
             using (var mso = new System.IO.MemoryStream())
             {
-                // The GZipStream reads from msi, so the input is handled as the decompression
-                // source.
-                using (var gs = new System.IO.Compression.GZipStream(msi, compressionMode))
+                // Compressing writes through the GZipStream into mso; decompressing reads through
+                // it from msi.
+                using (var gs = new System.IO.Compression.GZipStream(compress ? mso : msi, compressionMode))
                 {
-                    gs.CopyTo(mso);
+                    if (compress) msi.CopyTo(gs); else gs.CopyTo(mso);
                 }
 
                 // Read after the gzip stream is disposed, so all its output has been flushed into
                 // mso.
                 var buffer = mso.ToArray();
-                return System.Text.Encoding.UTF8.GetString(buffer, 0, buffer.Count());
+                return compress ? Convert.ToBase64String(buffer) : System.Text.Encoding.UTF8.GetString(buffer, 0, buffer.Count());
             }
         }
     }
