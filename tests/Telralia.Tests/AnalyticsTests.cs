@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web;
+using System.Windows.Input;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Platform;
+using Telrotec.MvvmCross.Plugins.Analytics;
+using Telrotec.MvvmCross.Plugins.Analytics.Models;
+using Telrotec.MvvmCross.Plugins.Analytics.Services;
+using Telrotec.MvvmCross.Plugins.Analytics.Settings;
+using Xunit;
+
+namespace Telralia.Tests
+{
+    [Collection("Mvx")]
+    public class AnalyticsTests
+    {
+        private const string Private = "/v1/logging.php";
+
+        /// <summary>Collector on a free 127.0.0.1 port: keeps each request's path and body and answers the body.</summary>
+        private sealed class Collector : IDisposable
+        {
+            private readonly HttpListener _listener = new HttpListener();
+            public readonly ConcurrentQueue<(string Path, string Body)> Hits = new ConcurrentQueue<(string, string)>();
+            public readonly string Url;
+
+            public Collector()
+            {
+                var tcp = new TcpListener(IPAddress.Loopback, 0);
+                tcp.Start();
+                Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port;
+                tcp.Stop();
+                _listener.Prefixes.Add(Url + "/");
+                _listener.Start();
+                Task.Run(Serve);
+            }
+
+            private async Task Serve()
+            {
+                while (_listener.IsListening)
+                {
+                    var context = await _listener.GetContextAsync();
+                    var body = await new StreamReader(context.Request.InputStream).ReadToEndAsync();
+                    Hits.Enqueue((context.Request.Url.AbsolutePath, body));
+                    context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(body));
+                    context.Response.Close();
+                }
+            }
+
+            public List<(string Path, string Body)> WaitFor(int count)
+            {
+                WaitUntil(() => Hits.Count >= count);
+                return Hits.ToList();
+            }
+
+            public void Dispose() => _listener.Close();
+        }
+
+        private class TestAnalytics : Analytics
+        {
+            public List<DataObject> Queued => DataProperty;
+        }
+
+        private class TestCommand : ICommand
+        {
+            public event EventHandler CanExecuteChanged;
+            public bool CanExecute(object parameter) => true;
+            public void Execute(object parameter) => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        private class ViewModel : MvxNotifyPropertyChanged { }
+
+        private static void WaitUntil(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(100);
+            Assert.True(condition());
+        }
+
+        private static TestAnalytics NewAnalytics(string url, int dispatchInterval, IAnalyticsSettings settings = null)
+        {
+            Mvx.IoCProvider.RegisterType<IRestService, RestService>();
+            Mvx.IoCProvider.RegisterSingleton<IAnalyticsSettings>(settings ?? new MemorySettings());
+            var analytics = new TestAnalytics();
+            analytics.Configuration = new AnalyticsConfiguration
+            {
+                PrivateLoggingServer = url + Private,
+                GoogleLoggingServer = url + "/collect",
+                GoogleValidationServer = url + "/debug/collect",
+                DispatchInterval = dispatchInterval,
+                GoogleTrackingId = "UA-1-1",
+                AppName = "Telralia",
+                AppVersion = "1.0",
+                AppIdentifier = "com.telralia",
+            };
+            return analytics;
+        }
+
+        // J12/J13: the answer comes back parsed: as is for string, JSON otherwise, default when empty or not JSON.
+        [Fact]
+        public async Task RestService_ReturnsTheBodyParsed()
+        {
+            using (var collector = new Collector())
+            {
+                var rest = new RestService();
+                var url = collector.Url + "/echo";
+                Func<FormUrlEncodedContent> form = () => new FormUrlEncodedContent(new Dictionary<string, string> { ["a"] = "b" });
+                Assert.Equal("a=b", await rest.MakePostRequestForObject<string>(url, form()));
+                Assert.Null(await rest.MakePostRequestForObject<PrivateResponseObject>(url, form()));
+                Assert.Equal("ok", (await rest.MakePostRequestForObject<PrivateResponseObject>(url, new PrivateResponseObject { Status = "ok" })).Status);
+                Assert.Null(await rest.MakeGetRequestForObject<PrivateResponseObject>(url));
+            }
+        }
+
+        // J12: a hit goes after the interval to the private server, then to Google as form fields;
+        // with the validation server on, it goes there instead.
+        [Fact]
+        public void Track_DispatchesFormFieldsToPrivateThenGoogle()
+        {
+            using (var collector = new Collector())
+            {
+                var analytics = NewAnalytics(collector.Url, 0);
+                analytics.Configuration.UserId = "u1";
+                analytics.TrackEvent(this, "cat", "act", "lab", 7);
+
+                var hits = collector.WaitFor(2);
+                Assert.Equal(new[] { Private, "/collect" }, hits.Select(x => x.Path));
+                var form = HttpUtility.ParseQueryString(hits[1].Body);
+                var expected = new Dictionary<string, string> { ["v"] = "1", ["tid"] = "UA-1-1", ["cid"] = analytics.Configuration.ClientId,
+                    ["uid"] = "u1", ["ds"] = "app", ["an"] = "Telralia", ["av"] = "1.0", ["aid"] = "com.telralia", ["t"] = "event",
+                    ["ec"] = "cat", ["ea"] = "act", ["el"] = "lab", ["ev"] = "7" };
+                Assert.All(expected, x => Assert.Equal(x.Value, form[x.Key]));
+                Assert.NotNull(form["qt"]);
+                Assert.Equal("cat", HttpUtility.ParseQueryString(hits[0].Body)["ec"]);
+
+                analytics.UseGoogleValidationServer(true);
+                analytics.TrackScreenView(this, "Home");
+                Assert.Equal(new[] { Private, "/debug/collect" }, collector.WaitFor(4).Skip(2).Select(x => x.Path));
+            }
+        }
+
+        // J12: with tracking off nothing is queued.
+        [Fact]
+        public void Track_WithTrackingOff_QueuesNothing()
+        {
+            var analytics = NewAnalytics("http://127.0.0.1:9", 600);
+            analytics.Configuration.TrackingEnabled = false;
+            analytics.TrackEvent(this, "cat", "act", "lab", 1);
+            analytics.TrackException(this, new Exception("x"));
+            Assert.Empty(analytics.Queued);
+        }
+
+        // J13: exceptions go at once (no timer) to the private server only; a saved crash is re-sent
+        // on AppStart and cleared once the private send succeeds.
+        [Fact]
+        public void Exceptions_GoAtOnceToPrivateServerOnly()
+        {
+            using (var collector = new Collector())
+            {
+                var settings = new MemorySettings();
+                var analytics = NewAnalytics(collector.Url, 600, settings);
+                analytics.SaveException("MainActivity", "crash", "obs", "g-1");
+                analytics.AppStart();
+                WaitUntil(() => collector.Hits.Any(x => x.Path == Private && x.Body.Contains("g-1")) && !settings.Contains("TelrotecException"));
+
+                analytics.TrackException(this, new InvalidOperationException("boom"), true);
+                WaitUntil(() => collector.Hits.Any(x => x.Path == Private && x.Body.Contains("boom")));
+                Thread.Sleep(500);
+                Assert.DoesNotContain(collector.Hits, x => x.Path != Private && x.Body.Contains("exception"));
+            }
+        }
+
+        // J16: a registered view-model property change and a registered command's event record one hit each.
+        [Fact]
+        public void RegisteredPropertyAndCommand_EachRecordOneHit()
+        {
+            var analytics = NewAnalytics("http://127.0.0.1:9", 600);
+            var viewModel = new ViewModel();
+            var command = new TestCommand();
+            analytics.RegisterViewModelPropertiesForTracking(viewModel, new List<string> { "Name" });
+            analytics.RegisterCommandsForTracking(new List<ICommand> { command });
+
+            viewModel.RaisePropertyChanged("Name");
+            viewModel.RaisePropertyChanged("Other");
+            command.Execute(null);
+
+            Assert.Collection(analytics.Queued,
+                x => Assert.Contains(new KeyValuePair<string, string>("el", "Name"), x.Data),
+                x => Assert.Contains(new KeyValuePair<string, string>("ec", "command"), x.Data));
+        }
+    }
+
+    public class AnalyticsCompressionTests
+    {
+        // J16: gzip both ways.
+        [Fact]
+        public void Zip_CompressThenDecompress_GivesTheText()
+        {
+            var text = string.Concat(Enumerable.Repeat("Telralia analytics ", 20));
+            var zipped = Compression.Zip(text, CompressionMode.Compress);
+            Assert.True(zipped.Length < text.Length);
+            Assert.Equal(text, Compression.Zip(zipped, CompressionMode.Decompress));
+        }
+    }
+}
