@@ -142,8 +142,8 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         }
 
         /// <summary>
-        /// Posts every queued record to the private server first and then to the analytics service,
-        /// each as enabled in Configuration.
+        /// Posts every queued record to the private server first and then, less the records kept
+        /// for the private server, to the analytics service, each as enabled in Configuration.
         /// </summary>
         private async Task SendAll()
         {
@@ -195,7 +195,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 {
                 }
 
-                success = await Send(list, googleUrl).ConfigureAwait(false);
+                success = await Send(list.Where(x => x.PublicServerOnly).ToList(), googleUrl).ConfigureAwait(false);
 
                 if (VerboseDebug)
                 {
@@ -218,8 +218,8 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         }
 
         /// <summary>
-        /// Posts each record to url one by one; a record goes out only if it is marked
-        /// PublicServerOnly or PrivateServerOnly, and others are skipped.
+        /// Posts each record to url one by one: public records as form fields, records kept for the
+        /// private server as the object itself.
         /// </summary>
         private async Task<bool> Send(List<DataObject> data, string url)
         {
@@ -240,7 +240,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 if (item.PublicServerOnly)
                 {
                     var response = await _restService.MakePostRequestForObject<string>(url, content).ConfigureAwait(false);
-                    responseString = response.ToString();
+                    responseString = response?.ToString();
                 }
 
 
@@ -251,7 +251,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 else if (item.PrivateServerOnly)
                 {
                     var result = await _restService.MakePostRequestForObject<PrivateResponseObject>(url, item).ConfigureAwait(false);
-                    responseString = result.ToString(); // success=False, message=, exceptionMessage=
+                    responseString = result?.ToString(); // success=False, message=, exceptionMessage=
                 }
 
                 #endregion
@@ -409,12 +409,16 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
 
         public virtual void RegisterCommandsForTracking(List<ICommand> commands)
         {
-            throw new NotImplementedException();
+            commands.ForEach(RegisterCommandForTracking);
         }
 
+        /// <summary>
+        /// ICommand's only event is CanExecuteChanged, so each time it is raised one hit is
+        /// recorded.
+        /// </summary>
         public virtual void RegisterCommandForTracking(ICommand command)
         {
-            throw new NotImplementedException();
+            command.CanExecuteChanged += AnalyticsCommandEventHandler;
         }
 
         #endregion
@@ -425,12 +429,16 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         {
             if(!Configuration.TrackingEnabled)
                 return;
+
+            TrackEvent(sender, "property", "changed", e.PropertyName, 0);
         }
 
         public virtual void AnalyticsCommandEventHandler(object sender, EventArgs e)
         {
             if (!Configuration.TrackingEnabled)
                 return;
+
+            TrackCommand(sender, "command", "canexecutechanged", sender == null ? "null" : sender.GetType().Name);
         }
 
         #endregion
