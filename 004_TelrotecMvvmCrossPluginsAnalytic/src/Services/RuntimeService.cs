@@ -2,7 +2,6 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.Locations;
-using Android.Provider;
 using MvvmCross.Platform;
 using Telrotec.MvvmCross.Plugins.Analytics.Droid.Services;
 

@@ -6,7 +6,6 @@ using Android.App;
 using Telrotec.MvvmCross.Plugins.Analytics.Settings;
 using Android.Content;
 using Android.Preferences;
-using Android.Provider;
 
 namespace Telrotec.MvvmCross.Plugins.Analytics.Droid.Settings
 {
