@@ -3,7 +3,6 @@ using Android.Content;
 using Firebase;
 using Firebase.Iid;
 using MvvmCross.Platform;
-using MvvmCross.Platform.Core;
 using MvvmCross.Platform.Droid.Platform;
 using MvvmCross.Platform.Platform;
 using Telrotec.MvvmCross.Plugins.PushNotification.Droid.Helpers;
