@@ -1,4 +1,4 @@
-using MvvmCross.Platforms.Android.Presenters.Attributes;
+using MvvmCross.Droid.Views.Attributes;
 
 
 namespace Telrotec.Utils.Droid.Attributes

@@ -5,7 +5,7 @@ using Android.Animation;
 using Android.Graphics;
 using Android.Widget;
 using Java.Lang;
-using MvvmCross.Plugin.Color.Platforms.Android;
+using MvvmCross.Plugins.Color.Droid;
 using Color = Android.Graphics.Color;
 
 namespace Telrotec.Utils.Droid.Bindables
