@@ -2,8 +2,6 @@ using Android.Content;
 using Android.OS;
 using Android.Support.V4.App;
 using MvvmCross.Core.ViewModels;
-using MvvmCross.Droid.Support.V4;
-using MvvmCross.Droid.Support.V7.AppCompat;
 using MvvmCross.Droid.Views;
 
 namespace Telralia.Droid.Custom
