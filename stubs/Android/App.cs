@@ -27,8 +27,6 @@ namespace Android.App
 
         public override Context ApplicationContext => this;
 
-        public virtual void OnCreate() { }
-
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
         {
             lock (_callbacks)

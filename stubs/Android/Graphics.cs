@@ -46,13 +46,11 @@ namespace Android.Graphics
 
     public class Typeface : Java.Lang.Object
     {
-        internal Typeface(Typeface family, TypefaceStyle style)
+        internal Typeface(TypefaceStyle style)
         {
-            Family = family;
             Style = style;
         }
 
-        public Typeface Family { get; }
         public TypefaceStyle Style { get; }
     }
 }

@@ -41,11 +41,8 @@ namespace Java.Lang
         public override string ToString() => _value.ToString(CultureInfo.InvariantCulture);
     }
 
-    public interface ICharSequence
-    {
-        int Length();
-        string ToString();
-    }
+    /// <summary>Text, plain or styled; ToString gives the characters.</summary>
+    public interface ICharSequence { }
 }
 
 namespace Java.Util
@@ -90,7 +87,7 @@ namespace Java.Util.Zip
         public ZipEntry GetEntry(string name)
         {
             var entry = _archive.GetEntry(name);
-            return entry == null ? null : new ZipEntry(entry.FullName, entry.LastWriteTime.ToUnixTimeMilliseconds());
+            return entry == null ? null : new ZipEntry(entry.LastWriteTime.ToUnixTimeMilliseconds());
         }
 
         public void Close() => _archive.Dispose();
@@ -98,13 +95,10 @@ namespace Java.Util.Zip
 
     public class ZipEntry : Java.Lang.Object
     {
-        public ZipEntry(string name, long time)
+        public ZipEntry(long time)
         {
-            Name = name;
             Time = time;
         }
-
-        public string Name { get; }
 
         /// <summary>Modification time, milliseconds since 1970-01-01 UTC.</summary>
         public long Time { get; }

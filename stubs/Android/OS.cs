@@ -43,21 +43,19 @@ namespace Android.OS
         /// <summary>Whether the screen is on; a wake lock that causes wake-up turns it on.</summary>
         public bool IsInteractive { get; set; }
 
-        public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag) => new WakeLock(this, levelAndFlags, tag);
+        public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag) => new WakeLock(this, levelAndFlags);
 
         public class WakeLock : Java.Lang.Object
         {
             private readonly PowerManager _manager;
             private readonly WakeLockFlags _flags;
 
-            internal WakeLock(PowerManager manager, WakeLockFlags flags, string tag)
+            internal WakeLock(PowerManager manager, WakeLockFlags flags)
             {
                 _manager = manager;
                 _flags = flags;
-                Tag = tag;
             }
 
-            public string Tag { get; }
             public bool IsHeld { get; private set; }
 
             /// <summary>Held until released; the timeout only caps how long (no timer runs here).</summary>
@@ -204,8 +202,5 @@ namespace Android.Telephony
 namespace Android.Locations
 {
     /// <summary>Arguments of a location provider's status change.</summary>
-    public class StatusChangedEventArgs : EventArgs
-    {
-        public string Provider { get; set; }
-    }
+    public class StatusChangedEventArgs : EventArgs { }
 }

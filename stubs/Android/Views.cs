@@ -33,10 +33,6 @@ namespace Android.Views
             Context = context;
         }
 
-        public View(Context context, IAttributeSet attrs) : this(context) { }
-        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context) { }
-        public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context) { }
-
         protected View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public Context Context { get; }
@@ -102,9 +98,6 @@ namespace Android.Views
         private readonly List<View> _children = new List<View>();
 
         protected ViewGroup(Context context) : base(context) { }
-        protected ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public int ChildCount => _children.Count;
@@ -171,9 +164,9 @@ namespace Android.Views.Animations
         private long _startTime = -1;
 
         public long Duration { get; set; }
-        public bool IsInitialized { get; private set; }
 
-        public virtual void Initialize(int width, int height, int parentWidth, int parentHeight) => IsInitialized = true;
+        /// <summary>Told the sizes of the view and its parent before the animation runs; nothing here needs them.</summary>
+        public virtual void Initialize(int width, int height, int parentWidth, int parentHeight) { }
 
         public virtual bool WillChangeBounds() => false;
 
@@ -240,7 +233,7 @@ namespace Android.Widget
 
         public void SetTextColor(ColorStateList colors) => TextColors = colors;
 
-        public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = new Typeface(tf, style);
+        public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = new Typeface(style);
     }
 
     public class Button : TextView
@@ -273,9 +266,10 @@ namespace Android.Widget
     public class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context) : base(context) { }
-        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        // A layout file's attributes are read by the subclasses that take them (ObtainStyledAttributes).
+        public LinearLayout(Context context, IAttributeSet attrs) : base(context) { }
+        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context) { }
+        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context) { }
         protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public Orientation Orientation { get; set; } = Orientation.Horizontal;
@@ -298,7 +292,7 @@ namespace Android.Widget
     public class RelativeLayout : ViewGroup
     {
         public RelativeLayout(Context context) : base(context) { }
-        public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public RelativeLayout(Context context, IAttributeSet attrs) : base(context) { }
     }
 
     /// <summary>A vertical group of radio buttons of which at most one is checked.</summary>
@@ -374,7 +368,6 @@ namespace Android.Text
             _text = text;
         }
 
-        public int Length() => _text.Length;
         public override string ToString() => _text;
     }
 
@@ -430,7 +423,6 @@ namespace Android.Animation
         private Java.Lang.Object[] _values;
 
         public long Duration { get; private set; } = 300;
-        public float AnimatedFraction { get; private set; }
         public Java.Lang.Object AnimatedValue { get; private set; }
 
         public static ValueAnimator OfObject(ITypeEvaluator evaluator, params Java.Lang.Object[] values)
@@ -457,7 +449,6 @@ namespace Android.Animation
 
         private void Update(float fraction)
         {
-            AnimatedFraction = fraction;
             var segments = _values.Length - 1;
             if (segments < 1)
             {
