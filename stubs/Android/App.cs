@@ -80,7 +80,49 @@ namespace Android.App
         }
 
         /// <summary>Asks for the activity to be closed; the host then destroys it.</summary>
-        public void Finish() => IsFinishing = true;
+        public void Finish()
+        {
+            IsFinishing = true;
+            Android.StandIn.ActivityManager.RemoveFinished();
+        }
+
+        /// <summary>The view the activity shows.</summary>
+        public Android.Views.View ContentView { get; private set; }
+
+        public void SetContentView(Android.Views.View view) => ContentView = view;
+
+        // The host's lifecycle calls.
+        internal void Created()
+        {
+            OnCreate(null);
+            OnStart();
+            OnResume();
+        }
+
+        private bool _stopped;
+
+        internal void Paused() => OnPause();
+
+        internal void Resumed()
+        {
+            if (_stopped)
+                OnStart();
+            _stopped = false;
+            OnResume();
+        }
+
+        internal void Stopped()
+        {
+            _stopped = true;
+            OnStop();
+        }
+
+        internal void Destroyed()
+        {
+            if (!_stopped)
+                OnStop();
+            OnDestroy();
+        }
 
         protected virtual void OnCreate(Bundle savedInstanceState) => Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
         protected virtual void OnStart() => Dispatch(c => c.OnActivityStarted(this));

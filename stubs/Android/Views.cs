@@ -470,3 +470,36 @@ namespace Android.Animation
         }
     }
 }
+
+namespace Android.Webkit
+{
+    /// <summary>A web view: keeps the address it loaded; the page cache is the app's, shared by all web views.</summary>
+    public class WebView : Android.Views.View
+    {
+        private static readonly System.Collections.Generic.List<string> _cache = new System.Collections.Generic.List<string>();
+
+        public WebView(Android.Content.Context context) : base(context) { }
+
+        public string Url { get; private set; }
+
+        /// <summary>The addresses whose pages are in the app's cache.</summary>
+        public static System.Collections.Generic.IReadOnlyList<string> CachedUrls
+        {
+            get { lock (_cache) return _cache.ToArray(); }
+        }
+
+        public void LoadUrl(string url)
+        {
+            Url = url;
+            lock (_cache)
+                if (!_cache.Contains(url))
+                    _cache.Add(url);
+        }
+
+        public void ClearCache(bool includeDiskFiles)
+        {
+            lock (_cache)
+                _cache.Clear();
+        }
+    }
+}

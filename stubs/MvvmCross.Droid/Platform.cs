@@ -5,11 +5,23 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Android.App;
 using Android.Content;
+using MvvmCross.Core.Navigation;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Core.Views;
+using MvvmCross.Droid.Views;
+using MvvmCross.Platform;
+using MvvmCross.Platform.Droid.Platform;
+using MvvmCross.Platform.Plugins;
 
 namespace MvvmCross.Droid.Platform
 {
-    /// <summary>The app's setup: Initialize builds and registers what the app runs on.</summary>
+    /// <summary>
+    /// The app's setup. Initialize registers the platform services, runs InitializeFirstChance,
+    /// the bootstrap actions of the setup's assembly (which load the plugins), creates and
+    /// initializes the app, then runs InitializeLastChance.
+    /// </summary>
     public abstract class MvxAndroidSetup
     {
         protected MvxAndroidSetup(Context applicationContext)
@@ -19,7 +31,55 @@ namespace MvvmCross.Droid.Platform
 
         public Context ApplicationContext { get; }
 
-        public abstract void Initialize();
+        /// <summary>The splash screen that asked for the setup, the first top activity.</summary>
+        public Activity SplashScreen { get; set; }
+
+        public virtual void Initialize()
+        {
+            var topActivity = new MvxAndroidLifetimeMonitor { Activity = SplashScreen };
+            (ApplicationContext as Application)?.RegisterActivityLifecycleCallbacks(topActivity);
+            Mvx.RegisterSingleton<IMvxAndroidCurrentTopActivity>(topActivity);
+            Mvx.RegisterSingleton<IMvxPluginManager>(new MvxPluginManager());
+            Mvx.RegisterSingleton<IMvxAndroidViewModelRequestTranslator>(new MvxAndroidViewsContainer());
+            Mvx.RegisterSingleton<IMvxViewPresenter>(CreateViewPresenter());
+            Mvx.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService());
+
+            InitializeFirstChance();
+            foreach (var type in GetType().Assembly.GetTypes().Where(t => typeof(IMvxBootstrapAction).IsAssignableFrom(t) && !t.IsAbstract))
+                ((IMvxBootstrapAction)Activator.CreateInstance(type)).Run();
+
+            var app = CreateApp();
+            Mvx.RegisterSingleton<IMvxApplication>(app);
+            app.Initialize();
+            InitializeLastChance();
+        }
+
+        protected abstract IMvxApplication CreateApp();
+
+        protected virtual MvxAndroidViewPresenter CreateViewPresenter() => new MvxAndroidViewPresenter();
+
+        protected virtual void InitializeFirstChance() { }
+
+        protected virtual void InitializeLastChance() { }
+    }
+
+    /// <summary>Follows the activities' lifecycle: the top activity is the one last created or resumed.</summary>
+    public class MvxAndroidLifetimeMonitor : Java.Lang.Object, IMvxAndroidCurrentTopActivity, Application.IActivityLifecycleCallbacks
+    {
+        public Activity Activity { get; internal set; }
+
+        public void OnActivityCreated(Activity activity, Android.OS.Bundle savedInstanceState) => Activity = activity;
+        public void OnActivityResumed(Activity activity) => Activity = activity;
+        public void OnActivityStarted(Activity activity) { }
+        public void OnActivityPaused(Activity activity) { }
+        public void OnActivitySaveInstanceState(Activity activity, Android.OS.Bundle outState) { }
+        public void OnActivityStopped(Activity activity) { }
+
+        public void OnActivityDestroyed(Activity activity)
+        {
+            if (Activity == activity)
+                Activity = null;
+        }
     }
 
     /// <summary>
@@ -48,6 +108,15 @@ namespace MvvmCross.Droid.Platform
         public static MvxAndroidSetupSingleton EnsureSingletonAvailable(Context applicationContext)
             => _singletons.GetValue(applicationContext.ApplicationContext ?? applicationContext, c => new MvxAndroidSetupSingleton(c));
 
+        /// <summary>Initializes the setup for the splash screen, which is then the top activity.</summary>
+        public void InitializeFromSplashScreen(Activity splashScreen)
+        {
+            _splashScreen = splashScreen;
+            EnsureInitialized();
+        }
+
+        private Activity _splashScreen;
+
         public void EnsureInitialized()
         {
             lock (_lock)
@@ -59,7 +128,9 @@ namespace MvvmCross.Droid.Platform
                 _initializing = true;
                 try
                 {
-                    CreateSetup().Initialize();
+                    var setup = CreateSetup();
+                    setup.SplashScreen = _splashScreen;
+                    setup.Initialize();
                     _initialized = true;
                 }
                 finally

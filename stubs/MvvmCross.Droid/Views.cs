@@ -133,3 +133,48 @@ namespace MvvmCross.Plugins.Color.Droid
         public static Android.Graphics.Color ToNativeColor(this System.Drawing.Color color) => new Android.Graphics.Color(color.ToArgb());
     }
 }
+
+namespace MvvmCross.Droid.Views
+{
+    /// <summary>
+    /// An activity that shows a view model: on create it loads the view model its intent's request
+    /// names through the IoC container, with the request's parameters.
+    /// </summary>
+    public class MvxActivity : Activity, IMvxAndroidView
+    {
+        public IMvxViewModel ViewModel { get; set; }
+
+        protected override void OnCreate(Android.OS.Bundle savedInstanceState)
+        {
+            var launchData = Intent?.GetStringExtra(MvxAndroidViewsContainer.ExtrasKey);
+            if (ViewModel == null && launchData != null)
+            {
+                var request = JsonDocument.Parse(launchData).RootElement;
+                var parameters = request.GetProperty("ParameterValues");
+                ViewModel = new MvxDefaultViewModelLocator().Load(
+                    Type.GetType(request.GetProperty("ViewModelType").GetString(), true),
+                    parameters.ValueKind == JsonValueKind.Object
+                        ? new MvxBundle(JsonSerializer.Deserialize<Dictionary<string, string>>(parameters.GetRawText()))
+                        : null,
+                    null);
+            }
+            base.OnCreate(savedInstanceState);
+        }
+    }
+
+    /// <summary>The launcher's splash: on create it has the setup run, once resumed it starts the app start.</summary>
+    public class MvxSplashScreenActivity : Activity
+    {
+        protected override void OnCreate(Android.OS.Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            MvvmCross.Droid.Platform.MvxAndroidSetupSingleton.EnsureSingletonAvailable(ApplicationContext).InitializeFromSplashScreen(this);
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            Mvx.Resolve<IMvxAppStart>().Start();
+        }
+    }
+}

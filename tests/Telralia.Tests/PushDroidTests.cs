@@ -123,6 +123,8 @@ namespace Telralia.Tests
 
             public GatedSetup(Context applicationContext) : base(applicationContext) { }
 
+            protected override MvvmCross.Core.ViewModels.IMvxApplication CreateApp() => null;
+
             public override void Initialize()
             {
                 Interlocked.Increment(ref Runs);
