@@ -1,7 +1,17 @@
 // Plays the phone for the app: sets up the stand-in device, puts the replacement servers on the
-// phone's network, starts the launcher activity as the home screen does, and prints what the app
-// then shows.
+// phone's network, starts the launcher activity as the home screen does, lets Firebase hand the
+// token, delivers two pushes, and prints what the app then shows, stores, posts and publishes.
 using System;
+using System.Collections.Generic;
+using System.Threading;
+using Android.App;
+using Android.Content;
+using Firebase.Iid;
+using Firebase.Messaging;
+using MvvmCross.Platform;
+using MvvmCross.Plugins.Messenger;
+using Telralia.Core.Messages;
+using Telrotec.Settings.Core;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -38,7 +48,32 @@ namespace Phone
             Console.WriteLine("== The app after launch");
             PrintScreen();
 
+            // Firebase hands the app its token; the app registers it with the push backend.
+            var settings = Mvx.Resolve<ISettings>();
+            WaitFor(() => settings.Contains("DeviceToken"));
+            Console.WriteLine("== Push registration");
+            Console.WriteLine("Firebase token: " + FirebaseInstanceId.Instance.Token);
+            Console.WriteLine("stored DeviceToken: " + settings.Get<string>("DeviceToken"));
+
+            // Two pushes arrive, one with a "message" and one without.
+            Mvx.Resolve<IMvxMessenger>().Subscribe<NotificationRecievedMessage>(m =>
+                Console.WriteLine("published on the messenger: " + m.Message.Message));
+            var notifications = (NotificationManager)Application.Context.GetSystemService(Context.NotificationService);
+            FirebaseMessagingService.Deliver(new RemoteMessage(new Dictionary<string, string> { ["message"] = "Your order has shipped", ["order"] = "1001" }) { From = "shop" });
+            WaitFor(() => notifications.Posted.Count == 1);
+            FirebaseMessagingService.Deliver(new RemoteMessage(new Dictionary<string, string> { ["order"] = "1002" }) { From = "shop" });
+            WaitFor(() => notifications.Posted.Count == 2);
+            Console.WriteLine("== Notifications posted");
+            foreach (var (id, notification) in notifications.Posted)
+                Console.WriteLine($"id {id}: \"{notification.Title}\" - \"{notification.Text}\"");
+
             server.Stop();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(100);
         }
 
         private static void PrintScreen()

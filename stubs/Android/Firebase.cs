@@ -4,6 +4,7 @@
 // token for the app and keeps it; messages are built by a host. Not the real bindings.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Android.App;
 using Android.Content;
@@ -123,7 +124,23 @@ namespace Firebase.Messaging
 
     public class FirebaseMessagingService : Service
     {
+        public const string MessagingEvent = "com.google.firebase.MESSAGING_EVENT";
+
         /// <summary>Called for each message that arrives.</summary>
         public virtual void OnMessageReceived(RemoteMessage message) { }
+
+        /// <summary>
+        /// The system's side of a push: creates the app's service that filters MessagingEvent and
+        /// hands it the message.
+        /// </summary>
+        public static void Deliver(RemoteMessage message)
+        {
+            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => a.GetTypes())
+                .First(t => typeof(FirebaseMessagingService).IsAssignableFrom(t) && t.GetCustomAttributes(typeof(IntentFilterAttribute), false)
+                    .Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(MessagingEvent)));
+            var service = (FirebaseMessagingService)Activator.CreateInstance(type);
+            service.OnCreate();
+            service.OnMessageReceived(message);
+        }
     }
 }

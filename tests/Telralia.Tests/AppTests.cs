@@ -7,6 +7,8 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Core.Views;
 using MvvmCross.Platform;
 using MvvmCross.Platform.IoC;
+using ModernHttpClient;
+using Telralia.Replacement;
 using Telralia.Core;
 using Telralia.Core.Services;
 using Telralia.Core.Settings;
@@ -21,15 +23,36 @@ using Xunit;
 
 namespace Telralia.Tests
 {
-    /// <summary>Starts the app as a phone does: the launcher activity on a new device.</summary>
-    public abstract class RunningAppTest : AndroidHostTest
+    /// <summary>
+    /// Starts the app as a phone does: the launcher activity on a new device whose network reaches
+    /// the replacement servers.
+    /// </summary>
+    public abstract class RunningAppTest : AndroidHostTest, IDisposable
     {
+        protected readonly ReplacementServer Server = new ReplacementServer();
+
         protected RunningAppTest()
         {
+            Server.Start(0, new AppSettingsIxneFen().SecretToken);
+            Environment.SetEnvironmentVariable(NativeMessageHandler.HostsVariable,
+                "beta.pushbackend.example=127.0.0.1:" + Server.Port + ",shop.example=127.0.0.1:" + Server.Port + ",alnotor.dk=127.0.0.1:" + Server.Port);
             Mvx.IoCProvider = new MvxIoCProvider();
             ActivityManager.Reset();
             ActivityManager.Install();
             ActivityManager.Launch(typeof(SplashScreen).Assembly);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(NativeMessageHandler.HostsVariable, null);
+            Server.Stop();
+        }
+
+        protected static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.True(condition());
         }
 
         protected static string ShopUrl
