@@ -120,6 +120,7 @@ namespace Telralia.Tests
 
             Assert.Equal(2, bindable.SelectedSegment);
             Assert.Equal(new[] { false, false, true }, CheckedStates(group));
+            Assert.Equal(group.GetChildAt(2).Id, group.CheckedRadioButtonId);
         }
 
         // J28: a colour change rebuilds the backgrounds once.

@@ -108,7 +108,7 @@ namespace Telrotec.Utils.Droid.Bindables
             // An index below 0 or at least ChildCount leaves every button unchecked.
             if (selectedSegment >= 0 && selectedSegment < group.ChildCount)
             {
-                group.Check(selectedSegment);
+                group.Check(_buttons[selectedSegment].Id);
                 _buttons[selectedSegment].Checked = true;
             }
         }
