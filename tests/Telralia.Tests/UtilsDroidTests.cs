@@ -139,27 +139,37 @@ namespace Telralia.Tests
             Assert.Equal(Red.ToArgb(), Drawables(group.GetChildAt(1)).Checked.Color.DefaultColor);
         }
 
+        // J28: -1 while none is checked; a first check of child 0 is reported.
         [Fact]
         public void Bindable_SelectedSegment_BothWays()
         {
             var group = Group(Orientation.Horizontal, 3);
-            var bindable = new SegmentedGroupBindable(group) { SelectedSegment = 2 };
+            var bindable = new SegmentedGroupBindable(group);
+            var changes = 0;
+            bindable.SelectedSegmentChanged += (s, e) => changes++;
+            Assert.Equal(-1, bindable.SelectedSegment);
+
+            group.Check(group.GetChildAt(0).Id);
+            Assert.Equal((0, 1), (bindable.SelectedSegment, changes));
+
+            bindable.SelectedSegment = 2;
             Assert.Equal(new[] { false, false, true }, CheckedStates(group));
-
-            group.Check(group.GetChildAt(1).Id);
-
-            Assert.Equal(1, bindable.SelectedSegment);
         }
 
-        // J28: SegmentedGroupBindable needs a child at the index (its comment): -1 and past the end throw.
+        // J28: -1 and past the end check none; checking the same child afterwards selects it again.
         [Theory]
         [InlineData(-1)]
         [InlineData(3)]
-        public void Bindable_SelectedSegmentOutsideChildren_Throws(int index)
+        public void Bindable_SelectedSegmentOutsideChildren_ChecksNone(int index)
         {
-            var bindable = new SegmentedGroupBindable(Group(Orientation.Horizontal, 3));
+            var group = Group(Orientation.Horizontal, 3);
+            var bindable = new SegmentedGroupBindable(group) { SelectedSegment = 1 };
 
-            Assert.Throws<System.NullReferenceException>(() => bindable.SelectedSegment = index);
+            bindable.SelectedSegment = index;
+            Assert.Equal(new[] { false, false, false }, CheckedStates(group));
+
+            group.Check(group.GetChildAt(1).Id);
+            Assert.Equal(1, bindable.SelectedSegment);
         }
 
         // J29: a click selects its button: tinted rounded background, selected text colour, raised.

@@ -13,7 +13,7 @@ namespace Telrotec.Utils.Droid.Bindables
         private RadioGroup _group;
         private CheckedClass _groupChanged;
 
-        private int _selectedSegment;
+        private int _selectedSegment = -1;
 
         public SegmentedGroupBindable(RadioGroup radioGroup)
         {
@@ -37,9 +37,8 @@ namespace Telrotec.Utils.Droid.Bindables
             set
             {
                 _selectedSegment = value;
-                // The value must be a valid child index; GetChildAt returns null otherwise and
-                // reading Id throws.
-                _group.Check(_group.GetChildAt(value).Id);
+                // An index with no child there (-1 included) clears the check.
+                _group.Check(_group.GetChildAt(value)?.Id ?? -1);
                 SelectedSegmentChanged?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -47,7 +46,7 @@ namespace Telrotec.Utils.Droid.Bindables
 
         public class CheckedClass : Java.Lang.Object, RadioGroup.IOnCheckedChangeListener
         {
-            private int _selectedIndex;
+            private int _selectedIndex = -1;
 
             public event EventHandler OnSelectedIndexChanged;
 
@@ -57,7 +56,7 @@ namespace Telrotec.Utils.Droid.Bindables
                 set
                 {
                     // Raises only on an actual change, which ends the cycle of Check calling this
-                    // listener again. It starts at 0, so a first check of index 0 raises nothing.
+                    // listener again. It starts at -1, none checked.
                     if (_selectedIndex != value)
                     {
                         _selectedIndex = value;
@@ -76,9 +75,12 @@ namespace Telrotec.Utils.Droid.Bindables
                     if (view.Id == checkedId)
                     {
                         SelectedIndex = i;
-                        break;
+                        return;
                     }
                 }
+
+                // No child has the id: the check was cleared.
+                SelectedIndex = -1;
             }
         }
     }
