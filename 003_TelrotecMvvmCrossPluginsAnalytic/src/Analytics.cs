@@ -1056,7 +1056,9 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         {
             var stateObject = new TelrotecExceptionObject()
             {
-                Sender = sender,
+                // Kept as its text, the only form a report reads (cd): a sender such as a faulted
+                // Task<T> cannot be serialized, its Result throws.
+                Sender = sender?.ToString(),
                 Description = description,
                 Observation = observation,
                 GUID = guid
