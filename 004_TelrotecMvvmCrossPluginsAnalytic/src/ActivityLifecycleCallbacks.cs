@@ -43,8 +43,9 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid
         void Application.IActivityLifecycleCallbacks.OnActivityCreated(Activity activity, Bundle savedInstanceState)
         {
             // Checked before the activity is added, so only the first creation with an empty set
-            // counts as an app start.
-            if (_activities.Count == 0)
+            // counts as an app start; a splash, never tracked, does not (the page after it would
+            // start the app a second time).
+            if (_activities.Count == 0 && !activity.LocalClassName.Contains("Splash"))
             {
                 // App start
                 _analytics.AppStart();
