@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -89,6 +90,17 @@ namespace Telralia.Tests
                 .Select(e => ((Delegate)e.Item1.GetField(e.Item2, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
                     ?.GetInvocationList().SingleOrDefault(d => d.Target == analytics)).ToArray();
 
+        public class Recorder : DispatchProxy
+        {
+            public readonly List<string> Calls = new List<string>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                Calls.Add(method.Name);
+                return null;
+            }
+        }
+
         // J11: configured from the device, crash handlers attached; a second load of the same store
         // keeps the ClientId and takes the build date from the package's classes.dex.
         [Fact]
@@ -133,12 +145,10 @@ namespace Telralia.Tests
             analytics.TrackScreenView(this, "Cart");
             var hits = WaitForHits(mine, 6);
             Assert.Equal(new[] { Private, Private, Private, Google, Google, Google }, hits.Select(x => x.Path));
-            var form = hits[3].Form.ToDictionary(f => f.Key, f => f.Value);
-            Assert.Equal(("1", "UA-7-1", c.ClientId, "member-42", "app", c.AppName, c.AppVersion, c.AppIdentifier),
-                (form["v"], form["tid"], form["cid"], form["uid"], form["ds"], form["an"], form["av"], form["aid"]));
-            Assert.Equal(("CartViewModel", "cart", "add", "sku-1", "2", "/cart", "Cart"),
-                (form["cd"], form["ec"], form["ea"], form["el"], form["ev"], Field(hits[4], "dp"), Field(hits[5], "cd")));
-            Assert.True(int.Parse(form["qt"]) >= 0);
+            Assert.StartsWith($"v=1&tid=UA-7-1&cid={c.ClientId}&uid=member-42&ds=app&an={c.AppName}&av={c.AppVersion}&aid={c.AppIdentifier}" +
+                "&t=event&cd=CartViewModel&linkid=Track_DispatchesToPrivateThenGoogle&ec=cart&ea=add&el=sku-1&ev=2&qt=", hits[3].Body);
+            Assert.Equal(("/cart", "Cart"), (Field(hits[4], "dp"), Field(hits[5], "cd")));
+            Assert.True(int.Parse(Field(hits[3], "qt")) >= 0);
 
             analytics.UseGoogleValidationServer(true);
             analytics.TrackEvent(this, "cart", "checkout", "validated", 1);
@@ -181,9 +191,9 @@ namespace Telralia.Tests
             hole.Stop();
         }
 
-        // J14: the launch's start came from the page (the splash, seen first, is not counted); host
-        // activities end and start sessions, the install counts once per store, launch time once;
-        // with 004's RuntimeService registered, pauses end and resumes start sessions, repeats ignored.
+        // J14: host activities start the app (a page, never a splash) and exit it, ending and starting
+        // sessions; the install counts once per store, the launch time once; with 004's RuntimeService
+        // registered, pauses end and resumes start sessions, repeats ignored.
         [Fact]
         public void HostActivities_StartAndEndSessions_InstallOnce()
         {
@@ -191,6 +201,8 @@ namespace Telralia.Tests
             var from = Server.Arrivals.Length;
             Settings.Clear();
             ActivityManager.Reset();
+            var recorder = DispatchProxy.Create<IAnalytics, Recorder>();   // 004's callbacks, once more, on a recorder
+            ((Application)Application.Context).RegisterActivityLifecycleCallbacks(new ActivityLifecycleCallbacks(recorder));
             ActivityManager.Launch(typeof(SplashScreen).Assembly);
             ShowPage();
             ActivityManager.Top.Finish();
@@ -198,6 +210,7 @@ namespace Telralia.Tests
             ActivityManager.Launch(typeof(SplashScreen).Assembly);
             Analytics.RegisterAppFinishedLaunching();
             Analytics.RegisterAppFinishedLaunching();
+            Assert.Equal(new[] { "AppStart", "AppExit", "AppStart" }, ((Recorder)(object)recorder).Calls);
 
             Assert.All(WaitForHits(Session("end", from), 2), x => Assert.True(int.Parse(Field(x, "ev")) >= 0));
             WaitForHits(Session("start", from), 2);
