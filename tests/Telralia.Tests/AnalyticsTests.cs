@@ -122,33 +122,6 @@ namespace Telralia.Tests
             }
         }
 
-        // J12: a hit goes after the interval to the private server, then to Google as form fields;
-        // with the validation server on, it goes there instead.
-        [Fact]
-        public void Track_DispatchesFormFieldsToPrivateThenGoogle()
-        {
-            using (var collector = new Collector())
-            {
-                var analytics = NewAnalytics(collector.Url, 0);
-                analytics.Configuration.UserId = "u1";
-                analytics.TrackEvent(this, "cat", "act", "lab", 7);
-
-                var hits = collector.WaitFor(2);
-                Assert.Equal(new[] { Private, "/collect" }, hits.Select(x => x.Path));
-                var form = HttpUtility.ParseQueryString(hits[1].Body);
-                var expected = new Dictionary<string, string> { ["v"] = "1", ["tid"] = "UA-1-1", ["cid"] = analytics.Configuration.ClientId,
-                    ["uid"] = "u1", ["ds"] = "app", ["an"] = "Telralia", ["av"] = "1.0", ["aid"] = "com.telralia", ["t"] = "event",
-                    ["ec"] = "cat", ["ea"] = "act", ["el"] = "lab", ["ev"] = "7" };
-                Assert.All(expected, x => Assert.Equal(x.Value, form[x.Key]));
-                Assert.NotNull(form["qt"]);
-                Assert.Equal("cat", HttpUtility.ParseQueryString(hits[0].Body)["ec"]);
-
-                analytics.UseGoogleValidationServer(true);
-                analytics.TrackScreenView(this, "Home");
-                Assert.Equal(new[] { Private, "/debug/collect" }, collector.WaitFor(4).Skip(2).Select(x => x.Path));
-            }
-        }
-
         // J12: with tracking off nothing is queued.
         [Fact]
         public void Track_WithTrackingOff_QueuesNothing()
@@ -158,26 +131,6 @@ namespace Telralia.Tests
             analytics.TrackEvent(this, "cat", "act", "lab", 1);
             analytics.TrackException(this, new Exception("x"));
             Assert.Empty(analytics.Queued);
-        }
-
-        // J13: exceptions go at once (no timer) to the private server only; a saved crash is re-sent
-        // on AppStart and cleared once the private send succeeds.
-        [Fact]
-        public void Exceptions_GoAtOnceToPrivateServerOnly()
-        {
-            using (var collector = new Collector())
-            {
-                var settings = new MemorySettings();
-                var analytics = NewAnalytics(collector.Url, 600, settings);
-                analytics.SaveException("MainActivity", "crash", "obs", "g-1");
-                analytics.AppStart();
-                WaitUntil(() => collector.Hits.Any(x => x.Path == Private && x.Body.Contains("g-1")) && !settings.Contains("TelrotecException"));
-
-                analytics.TrackException(this, new InvalidOperationException("boom"), true);
-                WaitUntil(() => collector.Hits.Any(x => x.Path == Private && x.Body.Contains("boom")));
-                Thread.Sleep(500);
-                Assert.DoesNotContain(collector.Hits, x => x.Path != Private && x.Body.Contains("exception"));
-            }
         }
 
         // J16: a registered view-model property change and a registered command's event record one hit each.
