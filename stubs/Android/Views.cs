@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android's Android.Views (View, ViewGroup, measure specs),
 // Android.Views.Animations, Android.Widget (TextView, Button, RadioButton, RadioGroup,
 // LinearLayout, RelativeLayout, ImageView), Android.Text (Html) and Android.Animation
-// (ValueAnimator, ArgbEvaluator): the members the project calls. Views keep their children and
+// (ValueAnimator, ArgbEvaluator) and Android.Webkit (WebView): the members the project calls. Views keep their children and
 // what is set on them; nothing is drawn. Not the real binding: plain code written from the callers.
 using System;
 using System.Collections.Generic;
