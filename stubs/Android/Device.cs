@@ -3,6 +3,7 @@
 // sets these values; Reset() puts the defaults back. Started activities are handed to the host.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -74,6 +75,14 @@ namespace Android.StandIn
             lock (_startedIntents)
                 _startedIntents.Clear();
         }
+
+        /// <summary>The types of the process's loaded assemblies, where the system looks for the app's classes.</summary>
+        public static IEnumerable<Type> LoadedTypes()
+            => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+            {
+                try { return a.GetTypes(); }
+                catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
+            });
 
         internal static Java.Lang.Object GetSystemService(string name)
             => _services.TryGetValue(name, out var service) ? service : null;

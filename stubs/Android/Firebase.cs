@@ -135,8 +135,7 @@ namespace Firebase.Messaging
         /// </summary>
         public static void Deliver(RemoteMessage message)
         {
-            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => a.GetTypes())
-                .First(t => typeof(FirebaseMessagingService).IsAssignableFrom(t) && t.GetCustomAttributes(typeof(IntentFilterAttribute), false)
+            var type = Android.StandIn.Device.LoadedTypes().First(t => typeof(FirebaseMessagingService).IsAssignableFrom(t) && t.GetCustomAttributes(typeof(IntentFilterAttribute), false)
                     .Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(MessagingEvent)));
             var service = (FirebaseMessagingService)Activator.CreateInstance(type);
             service.OnCreate();

@@ -3,7 +3,6 @@
 // Not the real library: plain code written from this project's calls.
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using Android.App;
 using Android.Content;
@@ -142,14 +141,7 @@ namespace MvvmCross.Droid.Platform
 
         private MvxAndroidSetup CreateSetup()
         {
-            var type = SetupType ?? AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => !a.IsDynamic)
-                .SelectMany(a =>
-                {
-                    try { return a.GetTypes(); }
-                    catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
-                })
-                .FirstOrDefault(t => t.Name == "Setup" && !t.IsAbstract && typeof(MvxAndroidSetup).IsAssignableFrom(t));
+            var type = SetupType ?? Android.StandIn.Device.LoadedTypes().FirstOrDefault(t => t.Name == "Setup" && !t.IsAbstract && typeof(MvxAndroidSetup).IsAssignableFrom(t));
             if (type == null)
                 throw new InvalidOperationException("No Setup class found");
             return (MvxAndroidSetup)Activator.CreateInstance(type, _applicationContext);

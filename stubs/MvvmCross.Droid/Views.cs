@@ -62,14 +62,7 @@ namespace MvvmCross.Droid.Views
             var name = viewModelType.Name.EndsWith("Model", StringComparison.Ordinal)
                 ? viewModelType.Name.Substring(0, viewModelType.Name.Length - "Model".Length)
                 : viewModelType.Name + "View";
-            var viewType = AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => !a.IsDynamic)
-                .SelectMany(a =>
-                {
-                    try { return a.GetTypes(); }
-                    catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
-                })
-                .FirstOrDefault(t => t.Name == name && typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract);
+            var viewType = Android.StandIn.Device.LoadedTypes().FirstOrDefault(t => t.Name == name && typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract);
             return viewType ?? throw new KeyNotFoundException("No view " + name + " found for " + viewModelType.FullName);
         }
     }
