@@ -123,6 +123,23 @@ namespace Telralia.Tests
             Assert.Equal(group.GetChildAt(2).Id, group.CheckedRadioButtonId);
         }
 
+        // J28: a check made while a selection is applied gives way to that selection.
+        [Theory]
+        [InlineData(2, new[] { false, false, true }, 102)]
+        [InlineData(3, new[] { false, false, false }, -1)]
+        public void ExtendedBindable_CheckDuringSelection_IsOverridden(int index, bool[] expected, int checkedId)
+        {
+            var group = Group(Orientation.Horizontal, 3);
+            var bindable = new ExtendedSegmentedGroupBindable(group) { SelectedSegment = 1 };
+            bindable.SelectedSegmentChanged += (s, e) => group.Check(group.GetChildAt(0).Id);
+
+            bindable.SelectedSegment = index;
+
+            Assert.Equal(index, bindable.SelectedSegment);
+            Assert.Equal(expected, CheckedStates(group));
+            Assert.Equal(checkedId, group.CheckedRadioButtonId);
+        }
+
         // J28: a colour change rebuilds the backgrounds once.
         [Fact]
         public void ExtendedBindable_CheckedColour_RebuildsBackgroundsOnChange()

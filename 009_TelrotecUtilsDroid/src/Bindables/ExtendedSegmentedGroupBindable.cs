@@ -51,7 +51,7 @@ namespace Telrotec.Utils.Droid.Bindables
                 // this does not recurse.
                 if (_lock && con.SelectedIndex != SelectedSegment)
                 {
-                    this._group.Check(SelectedSegment);
+                    this.OnSelectedSegmentChanged(_group, SelectedSegment);
                     con.SetSelectedIndex(SelectedSegment);
                 }
                 else
