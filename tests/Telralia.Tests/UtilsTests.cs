@@ -48,7 +48,7 @@ namespace Telralia.Tests
 
             Assert.Equal("#E5D4C3", color.Invert().ToHexString());
             Assert.Equal("#7F7F7F", new MvxColor(0, 0, 0).Blend(new MvxColor(255, 255, 255), 0.5f).ToHexString());
-            Assert.Equal("#1A2B3C", color.Blend(new MvxColor(0, 0, 0), 2f).ToHexString());
+            Assert.Equal("#000000", color.Blend(new MvxColor(0, 0, 0), 2f).ToHexString());
             Assert.Equal(100, color.MakeTransparent(100).A);
             Assert.Equal(255, color.MakeTransparent(300).A);
         }

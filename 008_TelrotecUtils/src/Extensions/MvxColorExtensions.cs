@@ -75,9 +75,9 @@ namespace Telrotec.Utils.Extensions
 			blendToPercent = Math.Min(Math.Max(blendToPercent, 0f), 1f);
 
 
-			var r = (int)(thisColor.R * blendToPercent + blendToColor.R * (1f - blendToPercent));
-			var g = (int)(thisColor.G * blendToPercent + blendToColor.G * (1f - blendToPercent));
-			var b = (int)(thisColor.B * blendToPercent + blendToColor.B * (1f - blendToPercent));
+			var r = (int)(thisColor.R * (1f - blendToPercent) + blendToColor.R * blendToPercent);
+			var g = (int)(thisColor.G * (1f - blendToPercent) + blendToColor.G * blendToPercent);
+			var b = (int)(thisColor.B * (1f - blendToPercent) + blendToColor.B * blendToPercent);
 
 			return new MvxColor(r, g, b, 255);
 		}
