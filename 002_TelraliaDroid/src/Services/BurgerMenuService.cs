@@ -4,7 +4,7 @@ using Telralia.Core.Services;
 namespace Telralia.Droid.Services
 {
 	/// <summary>
-	/// The menu view listens to Closed and closes itself.
+	/// Close raises Closed.
 	/// </summary>
 	public class BurgerMenuService : IBurgerMenuService
 	{
