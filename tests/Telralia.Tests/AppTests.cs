@@ -106,11 +106,11 @@ namespace Telralia.Tests
             Assert.Equal(typeof(BurgerMenuViewModel), root.MenuRequest.ViewModelType);
         }
 
-        // J7: ClearStack clears the task; another presentation value shows nothing; with none, a
-        // phone below SDK 21 opens a new task, a newer one the page on top.
+        // J7: ClearStack clears the task; with another presentation value or none, a phone below
+        // SDK 21 opens a new task, a newer one the page on top.
         [Theory]
         [InlineData("ClearStack", 28, 1, 1, ActivityFlags.ClearTop | ActivityFlags.ClearTask)]
-        [InlineData("NoHistory", 28, 1, 1, ActivityFlags.ClearTop | ActivityFlags.ClearTask)]
+        [InlineData("NoHistory", 28, 1, 2, (ActivityFlags)0)]
         [InlineData(null, 19, 2, 1, ActivityFlags.MultipleTask)]
         [InlineData(null, 28, 1, 2, (ActivityFlags)0)]
         public void Presenter_ShowsByNavigationMode(string mode, int sdk, int tasks, int pagesInTask, ActivityFlags flags)

@@ -14,21 +14,19 @@ namespace Telralia.Droid.Custom
 		}
 
 		/// <summary>
-		/// When presentation values are present, only "ClearStack" gets shown; any other value
-		/// falls through and nothing is presented.
+		/// "ClearStack" clears the task; a request with any other presentation value, or none, is
+		/// shown as below.
 		/// </summary>
 		public override void Show(MvxViewModelRequest request)
 		{
-			if (request != null && request.PresentationValues != null)
+			if (request != null && request.PresentationValues != null
+				&& request.PresentationValues.ContainsKey("NavigationMode") && request.PresentationValues["NavigationMode"] == "ClearStack")
 			{
-				if (request.PresentationValues.ContainsKey("NavigationMode") && request.PresentationValues["NavigationMode"] == "ClearStack")
-				{
-					var intent = CreateIntentForRequest(request);
-					// ClearTask with ClearTop empties the back stack so the requested screen
-					// becomes the only activity in the task.
-					intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.ClearTask);
-					this.Show(intent);
-				}
+				var intent = CreateIntentForRequest(request);
+				// ClearTask with ClearTop empties the back stack so the requested screen
+				// becomes the only activity in the task.
+				intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.ClearTask);
+				this.Show(intent);
 			}
 			else if ((int)Build.VERSION.SdkInt < 21)
 			{
