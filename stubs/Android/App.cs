@@ -211,9 +211,15 @@ namespace Android.App
         UpdateCurrent = 0x8000000,
     }
 
-    /// <summary>An intent to start an activity later, on the app's behalf (e.g. on a notification tap).</summary>
+    /// <summary>
+    /// An intent to start an activity later, on the app's behalf (e.g. on a notification tap). As
+    /// the system does, it keeps one per activity and request code: asking again gives the one made
+    /// first, with its first intent unless UpdateCurrent puts the new one in.
+    /// </summary>
     public class PendingIntent : Java.Lang.Object
     {
+        private static readonly Dictionary<(Type, int), PendingIntent> _made = new Dictionary<(Type, int), PendingIntent>();
+
         private PendingIntent(int requestCode, Intent intent)
         {
             RequestCode = requestCode;
@@ -221,10 +227,19 @@ namespace Android.App
         }
 
         public int RequestCode { get; }
-        public Intent Intent { get; }
+        public Intent Intent { get; private set; }
 
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-            => new PendingIntent(requestCode, intent);
+        {
+            lock (_made)
+            {
+                if (!_made.TryGetValue((intent.ComponentType, requestCode), out var pending))
+                    _made[(intent.ComponentType, requestCode)] = pending = new PendingIntent(requestCode, intent);
+                else if (flags.HasFlag(PendingIntentFlags.UpdateCurrent))
+                    pending.Intent = intent;
+                return pending;
+            }
+        }
     }
 
     /// <summary>What a notification shows and does; the builders fill it.</summary>

@@ -11,7 +11,10 @@ using MvvmCross.Plugins.Messenger;
 using Telralia.Core;
 using Telralia.Core.Messages;
 using Telralia.Core.Services;
+using Telralia.Core.ViewModels;
+using Telralia.Droid.Custom;
 using Telrotec.MvvmCross.Plugins.PushNotification;
+using Telrotec.MvvmCross.Plugins.PushNotification.Droid.Helpers;
 using Telrotec.MvvmCross.Plugins.PushNotification.Services;
 using Telrotec.Settings.Core;
 using Xunit;
@@ -106,6 +109,20 @@ namespace Telralia.Tests
             WaitFor(() => notifications.Posted.Count == 2);
             Assert.Equal((Device.AppLabel, "No message"), (notifications.Posted[1].Notification.Title, notifications.Posted[1].Notification.Text));
             Assert.Single(published);
+        }
+
+        // J4: each notification, from the plugin's sender or the app's, opens its own message when tapped.
+        [Fact]
+        public void Notifications_EachOpenTheirOwnMessage()
+        {
+            var notifications = (NotificationManager)Application.Context.GetSystemService(Context.NotificationService);
+            NotificationSender.SendNotification(new PushMessage { Message = "first" }, 2, typeof(WebWrapperViewModel));
+            NotificationSender.SendNotification(new PushMessage { Message = "second" }, 3, typeof(WebWrapperViewModel));
+            CustomPushNotificationReceivedHandler.SendNotification(new PushMessage { Message = "third" }, 4, typeof(WebWrapperViewModel));
+            CustomPushNotificationReceivedHandler.SendNotification(new PushMessage { Message = "fourth" }, 5, typeof(WebWrapperViewModel));
+
+            Assert.All(notifications.Posted, p => Assert.Contains(p.Notification.Text, p.Notification.ContentIntent.Intent.GetStringExtra("MvxLaunchData")));
+            Assert.Equal(4, notifications.Posted.Count);
         }
 
         public class AnyViewModel { }

@@ -186,9 +186,9 @@ namespace Telralia.Droid.Custom
 					intent.AddFlags(ActivityFlags.SingleTop);
 					intent.AddFlags(ActivityFlags.IncludeStoppedPackages);
 
-					// Request code 0 with no flags means every notification shares one
-					// PendingIntent, so the extras may stay those of the first one.
-					pendingIntent = PendingIntent.GetActivity(Application.Context, 0, intent, 0);
+					// The notification id as request code, and UpdateCurrent, give each
+					// notification its own PendingIntent with this message's extras.
+					pendingIntent = PendingIntent.GetActivity(Application.Context, notificationId, intent, PendingIntentFlags.UpdateCurrent);
 				}
 			}
 			catch (Exception ex)

@@ -89,7 +89,9 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid.Helpers
                     // stacking a copy.
                     viewModelIntent.AddFlags(ActivityFlags.SingleTop);
                     viewModelIntent.AddFlags(ActivityFlags.IncludeStoppedPackages);
-                    intent = PendingIntent.GetActivity(Application.Context, 0, viewModelIntent, 0);
+                    // One pending intent per notification id, updated, so each tap opens its own
+                    // message.
+                    intent = PendingIntent.GetActivity(Application.Context, notificationId, viewModelIntent, PendingIntentFlags.UpdateCurrent);
                 }
             }
             catch (Exception ex)
