@@ -91,28 +91,44 @@ namespace Telralia.Tests
             Assert.Equal((1234L, true), (notification.When, notification.ShowWhen));
         }
 
-        // J19: a caller arriving while setup runs waits, is released after it, and setup runs once.
+        // J19: a caller arriving while setup runs waits, is released after it, and setup runs once;
+        // so do two pushes the messaging service gets meanwhile, both handed on.
         [Fact]
         public async Task SafeEnsureInitialized_RunsSetupOnce_ReleasingWaiters()
         {
             MvxAndroidSetupSingleton.SetupType = typeof(GatedSetup);
+            var received = new ReceivedHandler();
+            MvvmCross.Platform.Mvx.RegisterSingleton<ISessionManager>(new SessionManager { PushNotificationReceivedHandler = received });
             try
             {
                 var first = Task.Run(() => MvxAndroidSetupSingletonUtility.SafeEnsureInitialized(Context));
                 Assert.True(GatedSetup.Entered.Wait(TimeSpan.FromSeconds(10)));
                 var waiter = MvxAndroidSetupSingletonUtility.SafeEnsureInitialized(Context);
                 Assert.False(waiter.IsCompleted);
+                var service = new TelrotecFirebaseMessagingService();
+                service.OnMessageReceived(new RemoteMessage(new Dictionary<string, string> { ["message"] = "one" }));
+                service.OnMessageReceived(new RemoteMessage(new Dictionary<string, string> { ["message"] = "two" }));
 
                 GatedSetup.Gate.Set();
                 await Task.WhenAll(first, waiter).WaitAsync(TimeSpan.FromSeconds(10));
                 await MvxAndroidSetupSingletonUtility.SafeEnsureInitialized(Context);
 
                 Assert.Equal(1, GatedSetup.Runs);
+                for (var i = 0; i < 100 && received.Messages.Count < 2; i++)
+                    Thread.Sleep(50);
+                Assert.Equal(new[] { "one", "two" }, received.Messages.OrderBy(m => m));
             }
             finally
             {
                 MvxAndroidSetupSingleton.SetupType = null;
             }
+        }
+
+        private class ReceivedHandler : IPushNotificationReceivedHandler
+        {
+            public readonly System.Collections.Concurrent.ConcurrentQueue<string> Messages = new System.Collections.Concurrent.ConcurrentQueue<string>();
+
+            public void DidReceiveNotification(PushMessage message) => Messages.Enqueue(message.Message);
         }
 
         public class GatedSetup : MvxAndroidSetup

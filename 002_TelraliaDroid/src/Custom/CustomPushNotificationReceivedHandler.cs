@@ -32,8 +32,8 @@ namespace Telralia.Droid.Custom
 
 		public void DidReceiveNotification(PushMessage message)
 		{
-			// An MvxAsyncCommand can refuse to run while a previous execution is still in
-			// progress, so a message can be dropped here.
+			// The command allows concurrent executions, so a message arriving while another is
+			// handled is not dropped.
 			if (InvokeMessageReceivedCommand.CanExecute(message))
 			{
 				InvokeMessageReceivedCommand.Execute(message);
@@ -44,7 +44,7 @@ namespace Telralia.Droid.Custom
 		{
 			get
 			{
-				_invokeMessageReceivedCommand = _invokeMessageReceivedCommand ?? new MvxAsyncCommand<PushMessage>(DoInvokeMessageReceivedCommandAsync);
+				_invokeMessageReceivedCommand = _invokeMessageReceivedCommand ?? new MvxAsyncCommand<PushMessage>(DoInvokeMessageReceivedCommandAsync, allowConcurrentExecutions: true);
 				return _invokeMessageReceivedCommand;
 			}
 		}

@@ -42,9 +42,10 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid.Helpers
         {
             get
             {
-                // Created lazily and then reused, so every message goes through the same command.
+                // Created lazily and then reused, so every message goes through the same command;
+                // a message arriving while another is handled runs alongside it.
                 _invokeMessageReceivedCommand = _invokeMessageReceivedCommand ??
-                    new MvxAsyncCommand<RemoteMessage>(DoInvokeMessageReceivedCommandAsync);
+                    new MvxAsyncCommand<RemoteMessage>(DoInvokeMessageReceivedCommandAsync, allowConcurrentExecutions: true);
                 return _invokeMessageReceivedCommand;
             }
         }

@@ -150,16 +150,19 @@ namespace MvvmCross.Core.ViewModels
     public class MvxAsyncCommand<T> : ICommand
     {
         private readonly Func<T, Task> _execute;
+        private readonly bool _allowConcurrentExecutions;
         private int _running;
 
-        public MvxAsyncCommand(Func<T, Task> execute)
+        public MvxAsyncCommand(Func<T, Task> execute, bool allowConcurrentExecutions = false)
         {
             _execute = execute;
+            _allowConcurrentExecutions = allowConcurrentExecutions;
         }
 
         public event EventHandler CanExecuteChanged;
 
-        public bool CanExecute(object parameter) => _running == 0;
+        /// <summary>False while an execution runs, unless concurrent executions are allowed.</summary>
+        public bool CanExecute(object parameter) => _allowConcurrentExecutions || _running == 0;
 
         public void Execute(object parameter) => ExecuteAsync((T)parameter);
 
