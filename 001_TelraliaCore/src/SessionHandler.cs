@@ -79,7 +79,9 @@ namespace Telralia.Core
                 _webClient.Settings = new WebClient.WebClientSettings("https://alnotor.dk/Application/Member/Actions/");
                 var result = await _webClient.MakeGetRequestForObjectAsync<bool>("AddDeviceToken.php?DeviceToken="+token+"&MemberID="+userId);
             
-                _settings.Remove("DeviceToken");
+                // Kept when the shop did not take it, so a later send tries again.
+                if (result.Status)
+                    _settings.Remove("DeviceToken");
             }
             catch (Exception)
             {

@@ -50,14 +50,22 @@ namespace Telralia.Core.Services
             if (string.IsNullOrEmpty(token)) return;
             _settingToken = true;
 
-            var webClient = Mvx.Resolve<IWebClient>();
-            webClient.Settings = new WebClientSettings("https://shop.example/Application/Member/Actions/AddDeviceToken.php?");
-            // Token and member id go into the query string unescaped.
-            await webClient.MakeGetRequestForObjectAsync<bool>(string.Format("DeviceToken={0}&MemberID={1}", token, userId));
-            // The token is removed only after the request completes; if it throws, the token stays
-            // and _settingToken stays true, so later calls return early.
-            settings.Remove("DeviceToken");
-            _settingToken = false;
+            try
+            {
+                var webClient = Mvx.Resolve<IWebClient>();
+                webClient.Settings = new WebClientSettings("https://shop.example/Application/Member/Actions/AddDeviceToken.php?");
+                // Token and member id go into the query string unescaped.
+                var result = await webClient.MakeGetRequestForObjectAsync<bool>(string.Format("DeviceToken={0}&MemberID={1}", token, userId));
+                // The token is removed only once the shop took it; otherwise it stays for a later
+                // send.
+                if (result.Status)
+                    settings.Remove("DeviceToken");
+            }
+            finally
+            {
+                // Reset even when the request throws, so later sends are not blocked.
+                _settingToken = false;
+            }
         }
     }
 }
