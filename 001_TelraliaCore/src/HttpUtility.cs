@@ -125,8 +125,9 @@ namespace Telralia.Core
                 if (excludeKeys != null && excludeKeys.Contains(key))
                     continue;
 
-                if (urlencoded)
-                    key = WebUtility.UrlDecode(key);
+                // Escaped as the values are, so parsing reads the key back; a null key stays null.
+                if (urlencoded && key != null)
+                    key = Uri.EscapeDataString(key);
 
                 if (sb.Length > 0)
                     sb.Append('&');
