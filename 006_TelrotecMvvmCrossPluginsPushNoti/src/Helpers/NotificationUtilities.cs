@@ -67,10 +67,9 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid.Helpers
             // Helper way to wake screen if sleeping
             var powerManager = (Android.OS.PowerManager)Application.Context.GetSystemService(Android.Content.Context.PowerService);
             var wakeLock = powerManager.NewWakeLock(Android.OS.WakeLockFlags.Full | Android.OS.WakeLockFlags.AcquireCausesWakeup, "ScreenOnTag");
-            // The timeout caps the lock at millis, 3000 by default, i.e. three seconds.
+            // The timeout releases the lock after millis, 3000 by default, i.e. three seconds.
             // AcquireCausesWakeup turns the screen on when the lock is acquired.
             wakeLock.Acquire(millis);
-            wakeLock.Release();
         }
     }
 }
