@@ -32,7 +32,7 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid.Helpers
                                          .SetContentTitle(message.Title)
                                          .SetContentText(message.Message)
                                          .SetWhen(timeInMillis)
-                                         .SetDefaults(NotificationDefaults.Lights | NotificationDefaults.Vibrate)
+                                         .SetDefaults((int)(NotificationDefaults.Lights | NotificationDefaults.Vibrate))
                                          .SetPriority((int)NotificationPriority.High);
 
             var notification = builder.Build();
@@ -54,7 +54,7 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid.Helpers
                                          .SetContentText(message.Message)
                                          .SetContentIntent(pendingIntent)
                                          .SetWhen(timeInMillis)
-                                         .SetDefaults(NotificationDefaults.Lights | NotificationDefaults.Vibrate)
+                                         .SetDefaults((int)(NotificationDefaults.Lights | NotificationDefaults.Vibrate))
                                          .SetPriority((int)NotificationPriority.High);
                
             var notification = builder.Build();
