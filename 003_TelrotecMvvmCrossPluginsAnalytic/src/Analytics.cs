@@ -42,9 +42,9 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         /// </summary>
         protected void AddData(DataObject data, bool forceSendNow = false)
         {
-            // The list is plain and not locked, yet it is filled here and copied and cleared on
-            // pool threads, so callers on several threads share it as is.
-            DataProperty.Add(data);
+            // Filled here and copied and cleared on pool threads, so every change takes its lock.
+            lock (DataProperty)
+                DataProperty.Add(data);
 
             if (VerboseDebug)
             {
@@ -148,10 +148,15 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         private async Task SendAll()
         {
             var success = false;
-            // The queue is copied and then cleared before any post, so records added while sending
-            // wait for the next round, and records in this copy are not put back if a post throws.
-            var list = new List<DataObject>(DataProperty);
-            DataProperty.Clear();
+            // The queue is copied and then cleared, under its lock, before any post, so records added
+            // while sending wait for the next round, and records in this copy are not put back if a
+            // post throws.
+            List<DataObject> list;
+            lock (DataProperty)
+            {
+                list = new List<DataObject>(DataProperty);
+                DataProperty.Clear();
+            }
 
             if (VerboseDebug)
             {

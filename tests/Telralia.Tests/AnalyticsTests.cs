@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -80,6 +81,18 @@ namespace Telralia.Tests
 
         private class ViewModel : MvxNotifyPropertyChanged { }
 
+        /// <summary>A rest service that keeps each posted record and answers nothing.</summary>
+        public class RecordingRest : DispatchProxy
+        {
+            public readonly ConcurrentQueue<object> Posted = new ConcurrentQueue<object>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                Posted.Enqueue(args[1]);
+                return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(method.ReturnType.GetGenericArguments()[0]).Invoke(null, new object[] { null });
+            }
+        }
+
         private static void WaitUntil(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++)
@@ -120,6 +133,30 @@ namespace Telralia.Tests
                 Assert.Equal("ok", (await rest.MakePostRequestForObject<PrivateResponseObject>(url, new PrivateResponseObject { Status = "ok" })).Status);
                 Assert.Null(await rest.MakeGetRequestForObject<PrivateResponseObject>(url));
             }
+        }
+
+        // J13: exceptions tracked on several threads while sends take the queue all go out, each once.
+        [Fact]
+        public void Exceptions_FromSeveralThreads_AllSentOnce()
+        {
+            var rest = DispatchProxy.Create<IRestService, RecordingRest>();
+            Mvx.IoCProvider.RegisterSingleton(rest);
+            Mvx.IoCProvider.RegisterSingleton<IAnalyticsSettings>(new MemorySettings());
+            var analytics = new TestAnalytics { Configuration = new AnalyticsConfiguration { LogToGoogle = false } };
+
+            var threads = Enumerable.Range(0, 4).Select(t => new Thread(() =>
+            {
+                for (var i = 0; i < 2500; i++)
+                    analytics.TrackException(this, t + "-" + i, "obs", false, "guid");
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+
+            var posted = ((RecordingRest)(object)rest).Posted;
+            WaitUntil(() => posted.Count >= 10000);
+            Thread.Sleep(100);
+            Assert.Equal(10000, posted.Cast<DataObject>().Select(x => x.Data.First(d => d.Key == "exd").Value).Distinct().Count());
+            Assert.Equal(10000, posted.Count);
         }
 
         // J12: with tracking off nothing is queued.
