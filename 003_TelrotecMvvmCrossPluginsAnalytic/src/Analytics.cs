@@ -228,6 +228,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         /// </summary>
         private async Task<bool> Send(List<DataObject> data, string url)
         {
+            var sent = true;
             if (VerboseDebug)
             {
             }
@@ -257,6 +258,8 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 {
                     var result = await _restService.MakePostRequestForObject<PrivateResponseObject>(url, item).ConfigureAwait(false);
                     responseString = result?.ToString(); // success=False, message=, exceptionMessage=
+                    // Any reply but Status "ok" is a failed send.
+                    sent &= result?.Status == "ok";
                 }
 
                 #endregion
@@ -270,8 +273,8 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 }
             }
 
-            // Returns true whenever no post threw, whatever the server answered.
-            return true;
+            // True when no post threw and the private server took every record kept for it.
+            return sent;
         }
 
         /// <summary>

@@ -173,6 +173,14 @@ namespace Telralia.Tests
             Assert.All(WaitForHits(x => Field(x, "t") == "exception" && reports.Any(Field(x, "exd").Contains), 4), x => Assert.Equal(Private, x.Path));
             WaitFor(() => !Settings.Contains(Crash));
 
+            // A crash the collector answers with a failure stays saved.
+            analytics.Configuration.PrivateLoggingServer = Server.BaseAddress + "v1/refused.php";
+            handlers[1].DynamicInvoke(null, new RaiseThrowableEventArgs(new Exception("refused crash")));
+            WaitForHits(x => x.Path == "/v1/refused.php");
+            Thread.Sleep(200);
+            Assert.True(Settings.Contains(Crash));
+            analytics.Configuration.PrivateLoggingServer = Server.BaseAddress + "v1/logging.php";
+
             // The app closes; a crash while the collector never answers (a dead network) is kept
             // and sent when the app is opened again, online.
             ActivityManager.Reset();
