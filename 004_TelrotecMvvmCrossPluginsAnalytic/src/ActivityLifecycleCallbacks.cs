@@ -53,6 +53,11 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid
 
             SetActivityState(activity, ActivityState.Created);
             CurrentActivity = activity;
+
+            // An instance destroyed for a configuration change (rotation) goes once its new one is
+            // created.
+            foreach (var replaced in _activities.Where(a => a.Value == ActivityState.Destroyed).Select(a => a.Key).ToList())
+                _activities.Remove(replaced);
         }
 
         void Application.IActivityLifecycleCallbacks.OnActivityStarted(Activity activity)
@@ -107,12 +112,12 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid
             }
 
             // A destroyed activity is removed, which may empty the set and trigger the exit check
-            // below.
+            // below; one destroyed for a configuration change stays until it is created anew.
             if (_activities.ContainsKey(activity))
             {
                 _activities[activity] = state;
 
-                if (state == ActivityState.Destroyed)
+                if (state == ActivityState.Destroyed && !activity.IsChangingConfigurations)
                 {
                     _activities.Remove(activity);
                 }

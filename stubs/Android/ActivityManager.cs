@@ -1,7 +1,7 @@
 // Stand-in only, no Android type: the system's activity manager. It creates the activity an intent
 // names, runs its lifecycle (and so the Application's lifecycle callbacks), keeps the tasks and
-// their back stacks, and honours ClearTop, ClearTask, MultipleTask and NoHistory. The top activity
-// of the front task has the window focus.
+// their back stacks, and honours ClearTop, ClearTask, MultipleTask and NoHistory; it also turns the
+// phone (a configuration change). The top activity of the front task has the window focus.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,6 +51,29 @@ namespace Android.StandIn
                 foreach (var activity in _tasks.SelectMany(t => t).Reverse().ToList())
                     Destroy(activity);
                 _tasks.Clear();
+            }
+        }
+
+        /// <summary>
+        /// A configuration change, as when the phone is turned: the top activity is destroyed and a
+        /// new instance of it, with the same intent, is created in its place.
+        /// </summary>
+        public static Activity Rotate()
+        {
+            lock (_lock)
+            {
+                var task = _tasks.Last();
+                var old = task.Last();
+                old.IsChangingConfigurations = true;
+                old.Paused();
+                old.HasWindowFocus = false;
+                old.Destroyed();
+                var activity = (Activity)Activator.CreateInstance(old.GetType());
+                activity.Intent = old.Intent;
+                task[task.Count - 1] = activity;
+                activity.HasWindowFocus = true;
+                activity.Created();
+                return activity;
             }
         }
 

@@ -71,6 +71,9 @@ namespace Android.App
 
         public bool IsFinishing { get; private set; }
 
+        /// <summary>Whether the activity is being destroyed only to be created anew (a configuration change).</summary>
+        public bool IsChangingConfigurations { get; internal set; }
+
         public string LocalClassName => GetType().Name;
 
         /// <summary>The dialogs shown over this activity.</summary>

@@ -212,6 +212,7 @@ namespace Telralia.Tests
             var recorder = DispatchProxy.Create<IAnalytics, Recorder>();   // 004's callbacks, once more, on a recorder
             ((Application)Application.Context).RegisterActivityLifecycleCallbacks(new ActivityLifecycleCallbacks(recorder));
             ActivityManager.Launch(typeof(SplashScreen).Assembly);
+            ActivityManager.Rotate();       // the one page, turned: neither an exit nor a start
             ShowPage();
             ActivityManager.Top.Finish();
             ActivityManager.Reset();
