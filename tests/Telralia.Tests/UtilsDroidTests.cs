@@ -189,7 +189,8 @@ namespace Telralia.Tests
             Assert.Equal(1, bindable.SelectedSegment);
         }
 
-        // J29: a click selects its button: tinted rounded background, selected text colour, raised.
+        // J29: a click selects its button: tinted rounded background, selected text colour, raised;
+        // the control's background colour stays through a new corner radius.
         [Fact]
         public void SegmentedControl_Click_SelectsTintsAndRaises()
         {
@@ -207,6 +208,11 @@ namespace Telralia.Tests
             Assert.Equal((Red.ToArgb(), 16f, 10f), (selected.Background.Tint.Value, ((GradientDrawable)selected.Background).CornerRadius, selected.Elevation));
             Assert.Equal(Color.Black.ToArgb(), selected.TextColors.DefaultColor);
             Assert.Equal((null, 0f, Color.Gray.ToArgb()), (other.Background, other.Elevation, other.TextColors.DefaultColor));
+
+            // A new corner radius keeps the control's background colour.
+            control.BackGroundcolor = Red;
+            control.CornerRadius = 8;
+            Assert.Equal((Red.ToArgb(), 8f), (control.Background.Tint.Value, ((GradientDrawable)control.Background).CornerRadius));
         }
 
         // J30: HTML shown as spanned text, on both sides of API 24.

@@ -209,6 +209,8 @@ namespace Telrotec.Utils.Droid.Bindables
             {
                 _cornerRadius = value;
                 this.Background = GetBackground();
+                // The new drawable takes the background colour again.
+                BackGroundcolor = _backgroundColor;
                 UpdateState(_selectedSegment);
             }
         }
@@ -216,7 +218,7 @@ namespace Telrotec.Utils.Droid.Bindables
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            _segmentButtons.ForEach(x =>
+            _segmentButtons?.ForEach(x =>
             {
                 x.Click -= OnSegmentClicked;
             });
