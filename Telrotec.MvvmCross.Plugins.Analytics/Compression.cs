@@ -11,17 +11,6 @@ using Telrotec.MvvmCross.Plugins.Analytics.Settings;
 
 namespace Telrotec.MvvmCross.Plugins.Analytics
 {
-    /// <summary>
-    /// Error-report record; GUID is a string field that nothing here fills in.
-    /// </summary>
-    public class TelrotecExceptionObject
-    {
-        public object Sender;
-        public string Description;
-        public string Observation;
-        public string GUID;
-    }
-
     public class Compression
     {
         /// <summary>
