@@ -29,15 +29,15 @@ namespace Telralia.Core
             var url = String.Format(settings.BaseUrl, settings.ShopId);
             var bundle = WebWrapperViewModel.BuildBundle(url);
 
-            var pn = Mvx.Resolve<IPushNotification>();
-            pn.PushNotificationDidRegisterDeviceGuidHandler = new PushNotificationDidRegisterDeviceGuidHandler();
+            var pushNotification = Mvx.Resolve<IPushNotification>();
+            pushNotification.PushNotificationDidRegisterDeviceGuidHandler = new PushNotificationDidRegisterDeviceGuidHandler();
             // The handler must be assigned before registering, so a token reported during
             // registration is still stored.
-            pn.RegisterForRemoteNotifications<AlvitraAppStart>(_settings.SecretToken, _settings.AndroidSenderID,
+            pushNotification.RegisterForRemoteNotifications<AlvitraAppStart>(_settings.SecretToken, _settings.AndroidSenderID,
                 _settings.ApplicationId,_settings.ApiKey,_settings.DatabaseUrl,_settings.StorageBucket);
 
-            var pushnotaionHandler = Mvx.Resolve<IPushNoticationHandler>();
-            pushnotaionHandler.Setup();
+            var pushNotificationHandler = Mvx.Resolve<IPushNoticationHandler>();
+            pushNotificationHandler.Setup();
 
             // Clearing the stack makes the web wrapper the root view, so back navigation cannot
             // return past it.

@@ -19,7 +19,7 @@ namespace Telralia.Core
                 .AsInterfaces()
                 .RegisterAsLazySingleton();
 
-            Mvx.IoCProvider.RegisterType<IAppSettings, AppSettingsIxneFen>();
+            Mvx.IoCProvider.RegisterType<IAppSettings, AppSettings>();
             Mvx.IoCProvider.Resolve<IAppSettings>();
             // Registered as a type, so each resolve gets a new WebClient with its own HttpClient
             // and Settings.

@@ -117,10 +117,10 @@ namespace Telralia.Core
 
             var sb = new StringBuilder();
 
-            foreach (var kvppair in this)
+            foreach (var pair in this)
             {
-                var key = kvppair.Key;
-                var value = kvppair.Value;
+                var key = pair.Key;
+                var value = pair.Value;
 
                 if (excludeKeys != null && excludeKeys.Contains(key))
                     continue;
@@ -152,19 +152,19 @@ namespace Telralia.Core
 
         private void FillFromString(string query, bool urlencoded)
         {
-            int num = (query != null) ? query.Length : 0;
-            for (int i = 0; i < num; i++)
+            int length = (query != null) ? query.Length : 0;
+            for (int i = 0; i < length; i++)
             {
                 int startIndex = i;
-                int num4 = -1;
-                while (i < num)
+                int equalsIndex = -1;
+                while (i < length)
                 {
                     char ch = query[i];
                     if (ch == '=')
                     {
-                        if (num4 < 0)
+                        if (equalsIndex < 0)
                         {
-                            num4 = i;
+                            equalsIndex = i;
                         }
                     }
                     else if (ch == '&')
@@ -176,10 +176,10 @@ namespace Telralia.Core
 
                 string key = "";
                 string value = "";
-                if (num4 >= 0)
+                if (equalsIndex >= 0)
                 {
-                    key = query.Substring(startIndex, num4 - startIndex);
-                    value = query.Substring(num4 + 1, (i - num4) - 1);
+                    key = query.Substring(startIndex, equalsIndex - startIndex);
+                    value = query.Substring(equalsIndex + 1, (i - equalsIndex) - 1);
                 }
                 else
                 {
@@ -194,7 +194,7 @@ namespace Telralia.Core
 
                 // A trailing '&' adds one extra (null, "") entry that the loop itself never
                 // reaches.
-                if ((i == (num - 1)) && (query[i] == '&'))
+                if ((i == (length - 1)) && (query[i] == '&'))
                     this.Add(null, string.Empty);
             }
         }

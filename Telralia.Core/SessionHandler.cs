@@ -41,12 +41,12 @@ namespace Telralia.Core
             SendDeviceTokenCommand.Execute(userId);
         }
 
-        private bool _settingToken;
+        private bool _sendingToken;
 
         public bool SendingDeviceToken
         {
             get{
-                return _settingToken;
+                return _sendingToken;
             }
         }
 
@@ -62,7 +62,7 @@ namespace Telralia.Core
 
         private async Task DoSendDeviceTokenCommandAsync (string userId){
             // A call that arrives while a send is running is dropped, not queued.
-            if(_settingToken){
+            if(_sendingToken){
                 return;
             }
             string token = _settings.Get<string>("DeviceToken", null);
@@ -70,7 +70,7 @@ namespace Telralia.Core
             if (string.IsNullOrEmpty(token)){
                 return;
             }
-            _settingToken = true;
+            _sendingToken = true;
 
             try
             {
@@ -89,7 +89,7 @@ namespace Telralia.Core
             finally
             {
                 // Reset in finally so a send that throws does not block later sends.
-                _settingToken = false;
+                _sendingToken = false;
             }
         }
     }

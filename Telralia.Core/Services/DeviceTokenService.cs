@@ -16,7 +16,7 @@ namespace Telralia.Core.Services
     public class DeviceTokenService
         : IDeviceTokenService
     {
-        private bool _settingToken;
+        private bool _sendingToken;
         private MvxAsyncCommand<string> _sendDeviceTokenCommand;
 
         public DeviceTokenService()
@@ -41,14 +41,14 @@ namespace Telralia.Core.Services
         private async Task DoSendDeviceTokenCommandAsync(string userId)
         {
             // Drops calls made while a send is in flight, so the same token is not posted twice.
-            if (_settingToken) return;
+            if (_sendingToken) return;
 
             var settings = Mvx.Resolve<ISettings>();
             var token = settings.Get<string>("DeviceToken", null);
             // With no stored token, whether never registered or already sent, there is nothing to
             // send.
             if (string.IsNullOrEmpty(token)) return;
-            _settingToken = true;
+            _sendingToken = true;
 
             try
             {
@@ -64,7 +64,7 @@ namespace Telralia.Core.Services
             finally
             {
                 // Reset even when the request throws, so later sends are not blocked.
-                _settingToken = false;
+                _sendingToken = false;
             }
         }
     }

@@ -135,8 +135,7 @@ namespace Telralia.Core.ViewModels
                     bundle.Data.Add("navigationFromMenu",true.ToString());
                     
                     if (linkType.Equals("normal")){
-                       Task<bool> result = _navigationService.Navigate<ViewModels.WebWrapperViewModel, IMvxBundle>(bundle, clearBundle);
-                       MvvmCross.Core.ViewModels.MvxNotifyTask.Create(result, onException: null);
+                       MvvmCross.Core.ViewModels.MvxNotifyTask.Create(_navigationService.Navigate<ViewModels.WebWrapperViewModel, IMvxBundle>(bundle, clearBundle), onException: null);
 
 					} else if (linkType.Equals("flush") || linkType.Equals("left-button-menu"))
 					{
@@ -147,14 +146,12 @@ namespace Telralia.Core.ViewModels
 							bundle.Data.Add("leftButtonURL", leftButtonMenuURL);
 						}
 
-                        Task<bool> result = _navigationService.Navigate<ViewModels.WebWrapperViewModel, IMvxBundle>(bundle, clearBundle);
-                        MvvmCross.Core.ViewModels.MvxNotifyTask.Create(result, onException: null);
+                        MvvmCross.Core.ViewModels.MvxNotifyTask.Create(_navigationService.Navigate<ViewModels.WebWrapperViewModel, IMvxBundle>(bundle, clearBundle), onException: null);
 					} else if (linkType.Equals("modal")){
 
 						// Modal pages get the "modal" flag and no ClearStack hint.
 						bundle.Data.Add("modal", true.ToString());
-                        Task<bool> result = _navigationService.Navigate<ViewModels.WebWrapperViewModel, IMvxBundle>(bundle, null);
-                        MvvmCross.Core.ViewModels.MvxNotifyTask.Create(result, onException: null);
+                        MvvmCross.Core.ViewModels.MvxNotifyTask.Create(_navigationService.Navigate<ViewModels.WebWrapperViewModel, IMvxBundle>(bundle, null), onException: null);
 					}
 
 					// The menu closes for any typed link other than scanner, including

@@ -122,7 +122,6 @@ namespace Telralia.Core.WebClient
                 if (!string.IsNullOrEmpty(jsonResponse))
                 {
                     result = JsonConvert.DeserializeObject<WebClientResult<T>>(jsonResponse);
-                    var status = result?.Status ?? false;
                 }
                 else
                 {

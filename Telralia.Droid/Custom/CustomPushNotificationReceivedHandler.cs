@@ -99,10 +99,10 @@ namespace Telralia.Droid.Custom
 						throw new Exception("Cannot find viewModel to show for push notificaiton: TViewModel is null");
 					}
 
-					var pushNotificaitonPlugin = Mvx.Resolve<IPushNotification>();
+					var pushNotificationPlugin = Mvx.Resolve<IPushNotification>();
 					// Single mode reuses id 1 so each notification replaces the one before;
 					// otherwise a random id in 1..32766 lets them stack, though two can collide.
-					var notificationId = pushNotificaitonPlugin.SingleNotification ? NOTIFICATION_ID : new Random().Next(1, 32767);
+					var notificationId = pushNotificationPlugin.SingleNotification ? NOTIFICATION_ID : new Random().Next(1, 32767);
 
 					Log.Info(logTag, "Publishing notification");
 					SendNotification(message, notificationId, typeToShow);

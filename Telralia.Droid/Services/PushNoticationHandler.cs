@@ -13,8 +13,8 @@ namespace Telralia.Droid.Services
 		/// </summary>
 		public void Setup()
 		{
-			var pushNotificaitonPlugin = Mvx.Resolve<IPushNotification>();
-			pushNotificaitonPlugin.PushNotificationReceivedHandler = new CustomPushNotificationReceivedHandler();
+			var pushNotificationPlugin = Mvx.Resolve<IPushNotification>();
+			pushNotificationPlugin.PushNotificationReceivedHandler = new CustomPushNotificationReceivedHandler();
 
 			Console.WriteLine("Push notification handler setup completed.");
 		}

@@ -37,7 +37,7 @@ namespace Phone
 
             // The shop's servers, reached through the phone's network.
             var server = new ReplacementServer();
-            server.Start(0, new Telralia.Core.Settings.AppSettingsIxneFen().SecretToken);
+            server.Start(0, new Telralia.Core.Settings.AppSettings().SecretToken);
             var address = "127.0.0.1:" + server.Port;
             Environment.SetEnvironmentVariable(NativeMessageHandler.HostsVariable,
                 string.Join(",", new[] { "beta.pushbackend.example", "shop.example", "alnotor.dk" }.Select(h => h + "=" + address)));

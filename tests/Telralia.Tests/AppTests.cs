@@ -33,7 +33,7 @@ namespace Telralia.Tests
 
         protected RunningAppTest()
         {
-            Server.Start(0, new AppSettingsIxneFen().SecretToken);
+            Server.Start(0, new AppSettings().SecretToken);
             Environment.SetEnvironmentVariable(NativeMessageHandler.HostsVariable,
                 "beta.pushbackend.example=127.0.0.1:" + Server.Port + ",shop.example=127.0.0.1:" + Server.Port + ",alnotor.dk=127.0.0.1:" + Server.Port);
             Mvx.IoCProvider = new MvxIoCProvider();
@@ -70,7 +70,7 @@ namespace Telralia.Tests
     [Collection(AndroidHost.Name)]
     public class AppStartTests : RunningAppTest
     {
-        // J1: setup loads the plugins, the app start registers for push, installs the handler and
+        // Setup loads the plugins, the app start registers for push, installs the handler and
         // shows the shop's first page as the only activity.
         [Fact]
         public void Launch_ShowsShopPageAsRoot_AndSetsUpPush()
@@ -94,7 +94,7 @@ namespace Telralia.Tests
             Assert.Equal(5, Mvx.Resolve<ISettings>().Get<int>("k"));
         }
 
-        // J6: home is the shop page without a right button; the menu is the menu view model.
+        // Home is the shop page without a right button; the menu is the menu view model.
         [Fact]
         public void MenuRoot_RequestsHomeAndMenu()
         {
@@ -106,7 +106,7 @@ namespace Telralia.Tests
             Assert.Equal(typeof(BurgerMenuViewModel), root.MenuRequest.ViewModelType);
         }
 
-        // J7: ClearStack clears the task; with another presentation value or none, a phone below
+        // ClearStack clears the task; with another presentation value or none, a phone below
         // SDK 21 opens a new task, a newer one the page on top.
         [Theory]
         [InlineData("ClearStack", 28, 1, 1, ActivityFlags.ClearTop | ActivityFlags.ClearTask)]
@@ -141,7 +141,7 @@ namespace Telralia.Tests
 
         private bool Load(string query) => _menu.HandleActionForUrlLoad(new Uri("https://shop.example/page?" + query));
 
-        // J5: a normal link navigates to the page as the new root and closes the menu.
+        // A normal link navigates to the page as the new root and closes the menu.
         [Fact]
         public void NormalLink_NavigatesAsRoot_AndClosesMenu()
         {

@@ -1,6 +1,6 @@
 namespace Telralia.Core.Settings
 {
-    public class AppSettingsIxneFen : IAppSettings
+    public class AppSettings : IAppSettings
     {
         public string BaseUrl => "https://shop.example/?ShopID={0}";
         public string ShopId => "1";
