@@ -23,25 +23,22 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid
         public DateTime GetBuildDate()
         {
             Version version = _assembly.GetName().Version;
-            DateTime buildDate = new DateTime(2000, 1, 1)
+            return new DateTime(2000, 1, 1)
                 .AddDays(version.Build).AddSeconds(version.Revision * 2);
-            return buildDate;
         }
 
         public static DateTime GetAnalyticsBuildDate()
         {
             Version version = typeof(Analytics).Assembly.GetName().Version;
-            DateTime buildDate = new DateTime(2000, 1, 1)
+            return new DateTime(2000, 1, 1)
                 .AddDays(version.Build).AddSeconds(version.Revision * 2);
-            return buildDate;
         }
 
         public static DateTime GetExecutingAssemblyBuildDate()
         {
             Version version = Assembly.GetExecutingAssembly().GetName().Version;
-            DateTime buildDate = new DateTime(2000, 1, 1)
+            return new DateTime(2000, 1, 1)
                 .AddDays(version.Build).AddSeconds(version.Revision * 2);
-            return buildDate;
         }
 
 
@@ -59,7 +56,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid
             try
             {
                 s = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-                s.Read(bytes, 0, 2048);
+                s.Read(bytes, 0, bytes.Length);
             }
             finally
             {
@@ -102,8 +99,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid
                 var appInfo = Application.Context.PackageManager.GetApplicationInfo(Application.Context.PackageName, 0);
                 var zf = new ZipFile(appInfo.SourceDir);
                 var ze = zf.GetEntry("classes.dex");
-                var time = ze.Time;
-                var dateTime = FromJavaTime(new Java.Util.Date(time).Time);
+                var dateTime = FromJavaTime(ze.Time);
                 zf.Close();
                 return dateTime;
             }

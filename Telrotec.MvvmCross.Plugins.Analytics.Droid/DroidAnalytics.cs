@@ -47,7 +47,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid
         protected void SetupAnalytics()
         {
             var info = Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, 0);
-            var iphoneSim = (Android.Telephony.TelephonyManager) Application.Context.GetSystemService(Context.TelephonyService);
+            var telephonyManager = (Android.Telephony.TelephonyManager) Application.Context.GetSystemService(Context.TelephonyService);
 
             // Every field is read from the running package and device; GetPackageInfo and
             // GetSystemService are not guarded, so a failure here escapes the constructor.
@@ -59,7 +59,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid
                 DeviceOS = "Android (" + Android.OS.Build.Brand + ")",
                 DeviceOSVersion = Android.OS.Build.VERSION.Release,
                 DeviceModel = Android.OS.Build.Model,
-                SimLangauge = "Sim Language: " + iphoneSim.SimCountryIso,
+                SimLangauge = "Sim Language: " + telephonyManager.SimCountryIso,
                 Langauge = "Language: " + Application.Context.Resources.Configuration.Locale.DisplayLanguage,
             };
 

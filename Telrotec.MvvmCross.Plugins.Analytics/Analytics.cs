@@ -218,8 +218,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
         {
             var googleUrl = Configuration.GoogleValidationServer;
 
-            var result = await Send(item, googleUrl).ConfigureAwait(false);
-            return result;
+            return await Send(item, googleUrl).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -246,7 +245,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 if (item.PublicServerOnly)
                 {
                     var response = await _restService.MakePostRequestForObject<string>(url, content).ConfigureAwait(false);
-                    responseString = response?.ToString();
+                    responseString = response;
                 }
 
 
@@ -320,9 +319,9 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
             formVariables.AddRange(item.Data);
             // TimeStamp must hold a date string that DateTime.Parse reads, or this throws and
             // stops the whole batch.
-            var requestSent = DateTime.Parse(item.TimeStamp.Value);
-            var responseRecieved = DateTime.UtcNow;
-            var diff = responseRecieved - requestSent;
+            var recordCreated = DateTime.Parse(item.TimeStamp.Value);
+            var now = DateTime.UtcNow;
+            var diff = now - recordCreated;
             // Queue time in milliseconds from record creation to now, for example a record stamped
             // 12:00:00.000 and sent at 12:00:02.500 gives qt=2500; cast to int it wraps after
             // about 24 days.
@@ -392,9 +391,9 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
 
         public AnalyticsConfiguration Configuration {get;set;}
 
-        public virtual void UseGoogleValidationServer(bool v)
+        public virtual void UseGoogleValidationServer(bool useValidationServer)
         {
-            Configuration.UsingGoogleValidationServer = v;
+            Configuration.UsingGoogleValidationServer = useValidationServer;
         }
 
         public virtual bool IsUsingGoogleValidationServer()
@@ -710,11 +709,11 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 "Inner exception message {1}. Source: {2}. StackTrace: {3}",
                 e == null ? null : e.Message, e == null ? null : e.InnerException?.Message, e == null ? null : e.Source, e == null ? null : e.StackTrace);
 
-            string observation = Guid.NewGuid().ToString();
+            string guid = Guid.NewGuid().ToString();
 
             // The fatal flag goes out as the observation text, "Fatal: True" or "Fatal: False",
             // and a new GUID marks this report.
-            TrackException(sender, description, String.Format("Fatal: {0}", fatal), fatal, observation);
+            TrackException(sender, description, String.Format("Fatal: {0}", fatal), fatal, guid);
         }
 
         public virtual void TrackException(object sender, string errorDescription, string observation, bool fatal, string guid, [CallerMemberName]string memberName = null)
@@ -730,7 +729,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
             targetArray.Add(new KeyValuePair<string, string>("exf", observation));
             targetArray.Add(new KeyValuePair<string, string>("obs", "1"));
             targetArray.Add(new KeyValuePair<string, string>("guid", guid));
-            targetArray.Add(new KeyValuePair<string, string>("uh", (fatal == true ? "1" : "0")));
+            targetArray.Add(new KeyValuePair<string, string>("uh", (fatal ? "1" : "0")));
 
             // Exceptions go only to the private server and are sent at once rather than on the
             // timer.

@@ -35,7 +35,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
                 // Read after the gzip stream is disposed, so all its output has been flushed into
                 // mso.
                 var buffer = mso.ToArray();
-                return compress ? Convert.ToBase64String(buffer) : System.Text.Encoding.UTF8.GetString(buffer, 0, buffer.Count());
+                return compress ? Convert.ToBase64String(buffer) : System.Text.Encoding.UTF8.GetString(buffer, 0, buffer.Length);
             }
         }
     }

@@ -31,8 +31,8 @@ namespace Telrotec.MvvmCross.Plugins.Analytics
 		/// Sets whether to use the Google live validation server for the analytics.
 		/// The Google validation server will reponse but ignores the data recorded.
 		/// </summary>
-		/// <param name="v"></param>
-		void UseGoogleValidationServer(bool v);
+		/// <param name="useValidationServer"></param>
+		void UseGoogleValidationServer(bool useValidationServer);
 
 		/// <summary>
 		/// Tells whether using the Google validation server.

@@ -87,8 +87,7 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid.Settings
                     // Any other type is stored as a serialized string; a missing key passes an
                     // empty string to Deserialize.
                     default:
-                        var tmp = prefs.GetString(key, string.Empty);
-                        result = Deserialize(type, tmp);
+                        result = Deserialize(type, prefs.GetString(key, string.Empty));
                         break;
                 }
             }
@@ -102,33 +101,32 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid.Settings
         /// </summary>
         protected override void NativeSet(Type type, string key, object value)
         {
-            UoW((prefs, x) =>
+            UoW((prefs, editor) =>
             {
                 switch (Type.GetTypeCode(type))
                 {
                     case TypeCode.Boolean:
-                        x.PutBoolean(key, (bool)value);
+                        editor.PutBoolean(key, (bool)value);
                         break;
 
                     case TypeCode.Int32:
-                        x.PutInt(key, (int)value);
+                        editor.PutInt(key, (int)value);
                         break;
 
                     case TypeCode.Int64:
-                        x.PutLong(key, (long)value);
+                        editor.PutLong(key, (long)value);
                         break;
 
                     case TypeCode.Single:
-                        x.PutFloat(key, (float)value);
+                        editor.PutFloat(key, (float)value);
                         break;
 
                     case TypeCode.String:
-                        x.PutString(key, (string)value);
+                        editor.PutString(key, (string)value);
                         break;
 
                     default:
-                        var tmp = Serialize(type, value);
-                        x.PutString(key, tmp);
+                        editor.PutString(key, Serialize(type, value));
                         break;
                 }
             });
@@ -139,10 +137,10 @@ namespace Telrotec.MvvmCross.Plugins.Analytics.Droid.Settings
         /// </summary>
         protected override void NativeRemove(string[] keys)
         {
-            UoW((prefs, x) =>
+            UoW((prefs, editor) =>
             {
                 foreach (var key in keys)
-                    x.Remove(key);
+                    editor.Remove(key);
             });
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Java types of Mono.Android that the project uses: Java.Lang (Object, Integer,
-// ICharSequence), Java.Util (Date, Locale) and Java.Util.Zip (ZipFile, ZipEntry).
+// ICharSequence), Java.Util (Locale) and Java.Util.Zip (ZipFile, ZipEntry).
 // Not the real binding: plain .NET code written from the project's calls.
 using System;
 using System.Globalization;
@@ -47,17 +47,6 @@ namespace Java.Lang
 
 namespace Java.Util
 {
-    public class Date : Java.Lang.Object
-    {
-        public Date(long time)
-        {
-            Time = time;
-        }
-
-        /// <summary>Milliseconds since 1970-01-01 UTC.</summary>
-        public long Time { get; }
-    }
-
     public class Locale : Java.Lang.Object
     {
         private readonly string _language;
