@@ -18,16 +18,16 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid
     /// </summary>
     public class PushNotification : IPushNotification
     {
-        private readonly ITokenService _webService;
+        private readonly ITokenService _tokenService;
         /// <summary>
         /// The handler properties and SingleNotification below read and write through this manager,
         /// so anything sharing it sees the same values.
         /// </summary>
         private readonly ISessionManager _sessionManager;
 
-        public PushNotification(ITokenService webService, ISessionManager sessionManager)
+        public PushNotification(ITokenService tokenService, ISessionManager sessionManager)
         {
-            _webService = webService;
+            _tokenService = tokenService;
             _sessionManager = sessionManager;
         }
 
@@ -103,18 +103,16 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid
                 MvxTrace.Error(errorMsg);
                 throw new ArgumentException(errorMsg);
             }
-
-            var push_token = rawToken;
             var app_identifier = Application.Context.PackageName;
             var platform = PlatformType.Android;
 
             // A registration handler replaces the backend call entirely, and in that branch the
             // GUID handler is not called.
             if (PushNotificationRegistrationHandler != null)
-                PushNotificationRegistrationHandler.DidRegisterDeviceToken(push_token, app_identifier, platform);
+                PushNotificationRegistrationHandler.DidRegisterDeviceToken(rawToken, app_identifier, platform);
             else
             {
-                var response = await _webService.PostToken(push_token, app_identifier, platform.ToString());
+                var response = await _tokenService.PostToken(rawToken, app_identifier, platform.ToString());
 
                 // A null response or a false Status only logs a warning. The GUID handler still
                 // runs, and gets a null identifier when the response is null.
@@ -158,7 +156,7 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid
             // The secret is only handed to the token service when it is non-empty.
             if (!string.IsNullOrEmpty(secret))
             {
-                _webService.AddSecret(secret);
+                _tokenService.AddSecret(secret);
             }
 
             // The Play Services check needs the current top activity. Without one the check
@@ -195,8 +193,8 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid
             // Every exception is ignored so registration still goes on.
             try
             {
-                var activity = Mvx.Resolve<IMvxAndroidCurrentTopActivity>();
-                var firebase = FirebaseApp.InitializeApp(activity.Activity, options);
+                var topActivity = Mvx.Resolve<IMvxAndroidCurrentTopActivity>();
+                FirebaseApp.InitializeApp(topActivity.Activity, options);
             }
             catch(Exception)
             {

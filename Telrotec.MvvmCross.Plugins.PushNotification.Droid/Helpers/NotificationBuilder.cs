@@ -27,7 +27,7 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid.Helpers
         {
             // Notification.Builder calls used here need API 16, so older devices take the compat
             // path.
-            if ((int)Build.VERSION.SdkInt < 16)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.JellyBean)
             {
                 // We are the previous API, so just use the backwards-compatible support library builder
                 return NotificationCompatBuilder.BuildPersistentNotification(message, icon);
@@ -74,7 +74,7 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid.Helpers
         /// </summary>
         public static Notification BuildIntentNotification(PushMessage message, PendingIntent pendingIntent, int icon)
         {
-            if ((int)Build.VERSION.SdkInt < 16)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.JellyBean)
             {
                 // We are the previous API, so just use the backwards-compatible support library builder
                 return NotificationCompatBuilder.BuildIntentNotification(message, pendingIntent, icon);

@@ -49,8 +49,7 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Droid.Helpers
         public static Intent CreateIntentFromViewModel(Type vm)
         {
             var request = new MvxViewModelRequest(vm, null, null, null);
-            var intent = Mvx.Resolve<IMvxAndroidViewModelRequestTranslator>().GetIntentFor(request);
-            return intent;
+            return Mvx.Resolve<IMvxAndroidViewModelRequestTranslator>().GetIntentFor(request);
         }
 
         /// <summary>

@@ -9,6 +9,6 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Services
 		/// <summary>
 		/// The value becomes the signing secret for requests.
 		/// </summary>
-		void AddSecret (string token);
+		void AddSecret (string secret);
 	}
 }

@@ -86,26 +86,22 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Services
 
 		public async Task<T> MakePostRequestForObject<T>(string url, object obj)
 		{
-			var response = await this.MakeRequestForObject<T>(url, "POST", obj);
-			return response;
+			return await this.MakeRequestForObject<T>(url, "POST", obj);
 		}
 
 		public async Task<T> MakeGetRequestForObject<T>(string url)
 		{
-			var response = await this.MakeRequestForObject<T>(url, "GET", null);
-			return response;
+			return await this.MakeRequestForObject<T>(url, "GET", null);
 		}
 
 		public async Task<T> MakePutRequestForObject<T>(string url, object obj)
 		{
-			var response = await this.MakeRequestForObject<T>(url, "PUT", obj);
-			return response;
+			return await this.MakeRequestForObject<T>(url, "PUT", obj);
 		}
 
 		public async Task<T> MakeDeleteRequestForObject<T>(string url)
 		{
-			var response = await this.MakeRequestForObject<T>(url, "DELETE", null);
-			return response;
+			return await this.MakeRequestForObject<T>(url, "DELETE", null);
 		}
 
 		public async Task<T> MakeRequestForObject<T> (string url, string method, object obj)

@@ -40,8 +40,7 @@ namespace Telrotec.MvvmCross.Plugins.PushNotification.Services
 				request.Bundle = bundleIdentifier;
 				request.Type = type;
 
-				var response = await _restService.MakePostRequestForObject <PushTokenResponse> (PostUrl, request);
-				return response;
+				return await _restService.MakePostRequestForObject <PushTokenResponse> (PostUrl, request);
 
 			} catch (Exception) {
 				throw;
