@@ -21,17 +21,17 @@ namespace Telrotec.Settings.Core
             {
                 // Tries the current culture first, then assumes UTC with the current culture, then
                 // with invariant culture.
-                if (DateTime.TryParse(value, out DateTime d1))
+                if (DateTime.TryParse(value, out DateTime date))
                 {
-                    return d1;
+                    return date;
                 }
-                else if (DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal, out d1))
+                else if (DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal, out date))
                 {
-                    return d1;
+                    return date;
                 }
-                else if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out d1))
+                else if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out date))
                 {
-                    return d1;
+                    return date;
                 }
 
                 try

@@ -24,9 +24,8 @@ namespace Telrotec.Utils
 				}
 
 				// Defensive check
-				if ((int)memStream.Length != (int)memStream.Position) throw new ArgumentException("Miscalculated length of stream");
-				var allBytes = memStream.ToArray();
-				return Convert.ToBase64String(allBytes);
+				if (memStream.Length != memStream.Position) throw new ArgumentException("Miscalculated length of stream");
+				return Convert.ToBase64String(memStream.ToArray());
 			}
 		}
 	}

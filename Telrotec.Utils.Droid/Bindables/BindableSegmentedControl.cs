@@ -27,7 +27,7 @@ namespace Telrotec.Utils.Droid.Bindables
         private Context _context;
         private int _selectedSegment;
         private Color _backgroundColor;
-        private Color _selectedTextColot;
+        private Color _selectedTextColor;
         private Color _unSelectedTextColor;
         private int _cornerRadius;
 
@@ -182,11 +182,11 @@ namespace Telrotec.Utils.Droid.Bindables
 
         public Color SelectedTextColor
         {
-            get => _selectedTextColot;
+            get => _selectedTextColor;
 
             set
             {
-                _selectedTextColot = value;
+                _selectedTextColor = value;
                 UpdateState(_selectedSegment);
             }
         }

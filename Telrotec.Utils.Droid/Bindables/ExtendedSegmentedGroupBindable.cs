@@ -44,19 +44,19 @@ namespace Telrotec.Utils.Droid.Bindables
 
         private void OnSelectedIndexChangedHandler(object sender, EventArgs e)
         {
-            if (sender is OnCheckedChangeListener con)
+            if (sender is OnCheckedChangeListener listener)
             {
                 // During a programmatic change, any differing index reported by the group is
                 // overridden. SetSelectedIndex resyncs the listener without raising its event, so
                 // this does not recurse.
-                if (_lock && con.SelectedIndex != SelectedSegment)
+                if (_lock && listener.SelectedIndex != SelectedSegment)
                 {
                     this.OnSelectedSegmentChanged(_group, SelectedSegment);
-                    con.SetSelectedIndex(SelectedSegment);
+                    listener.SetSelectedIndex(SelectedSegment);
                 }
                 else
                 {
-                    SelectedSegment = con.SelectedIndex;
+                    SelectedSegment = listener.SelectedIndex;
                 }
             }
         }
@@ -71,8 +71,7 @@ namespace Telrotec.Utils.Droid.Bindables
 
             for (int i = 0; i < group.ChildCount; i++)
             {
-                var button = (RadioButton) group.GetChildAt(i);
-                _buttons.Add(button);
+                _buttons.Add((RadioButton) group.GetChildAt(i));
             }
         }
 
@@ -101,8 +100,7 @@ namespace Telrotec.Utils.Droid.Bindables
 
             for (int i = 0; i < _buttons.Count; i++)
             {
-                var button = _buttons[i];
-                button.Checked = false;
+                _buttons[i].Checked = false;
             }
 
             // An index below 0 or at least ChildCount leaves every button unchecked.

@@ -63,8 +63,7 @@ namespace Telrotec.Utils.Extensions
 		/// </summary>
 		public static MvxColor Invert(this MvxColor color)
 		{
-			int x = 0xFFFFFF ^ color.ARGB;
-			return new MvxColor(x);
+			return new MvxColor(0xFFFFFF ^ color.ARGB);
 		}
 
 		/// <summary>
