@@ -101,7 +101,7 @@ namespace Telralia.Tests
             }
         }
 
-        // J11: configured from the device, crash handlers attached; a second load of the same store
+        // Configured from the device, crash handlers attached; a second load of the same store
         // keeps the ClientId and takes the build date from the package's classes.dex.
         [Fact]
         public void Load_ConfiguresFromDevice_AndKeepsClientId()
@@ -127,7 +127,7 @@ namespace Telralia.Tests
             WaitForHits(Session("end"));
         }
 
-        // J12: hits go after the interval to the private server, then to Google as form fields; to
+        // Hits go after the interval to the private server, then to Google as form fields; to
         // the validation server when asked; nothing while tracking is off.
         [Fact]
         public void Track_DispatchesToPrivateThenGoogle()
@@ -156,7 +156,7 @@ namespace Telralia.Tests
             Assert.DoesNotContain(Server.Arrivals, x => Field(x, "el") == "off");
         }
 
-        // J13: exceptions and the three crash handlers report at once, to the private server only; a
+        // Exceptions and the three crash handlers report at once, to the private server only; a
         // crash that could not be sent stays saved, goes on the next AppStart and is then cleared.
         [Fact]
         public void Exceptions_AndCrashes_GoToPrivateOnly_SavedCrashOnNextStart()
@@ -199,7 +199,7 @@ namespace Telralia.Tests
             hole.Stop();
         }
 
-        // J14: host activities start the app (a page, never a splash) and exit it, ending and starting
+        // Host activities start the app (a page, never a splash) and exit it, ending and starting
         // sessions; the install counts once per store, the launch time once; with 004's RuntimeService
         // registered, pauses end and resumes start sessions, repeats ignored.
         [Fact]
@@ -241,7 +241,7 @@ namespace Telralia.Tests
             Assert.Equal((2, 2), (Server.Arrivals.Count(Session("end", from)), Server.Arrivals.Count(Session("start", from))));
         }
 
-        // J15: the app's store keeps bool, int, long, float and string as such, other types
+        // The app's store keeps bool, int, long, float and string as such, other types
         // serialized; Clear keeps KeysNotToClear.
         [Fact]
         public void Settings_NativeTypesKeptAsSuch_OthersSerialized()
@@ -261,7 +261,7 @@ namespace Telralia.Tests
             Assert.Equal(new[] { "k4" }, keys.Where(settings.Contains));
         }
 
-        // J16: dates from the assembly version (days and two-second steps after 2000-01-01), Java time
+        // Dates from the assembly version (days and two-second steps after 2000-01-01), Java time
         // (ms after 1970, UTC) and a PE header's linker time (plus whole hours of local offset).
         [Fact]
         public void AssemblyLookup_Dates_AsTheirCommentsSay()

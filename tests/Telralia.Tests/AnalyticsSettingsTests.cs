@@ -39,7 +39,7 @@ namespace Telralia.Tests
             [Ignore] public string Skipped { get; set; }
         }
 
-        // J15: missing keys give the default, objects round-trip serialized, every change is announced.
+        // Missing keys give the default, objects round-trip serialized, every change is announced.
         [Fact]
         public void Settings_GetSetRemoveClear_FollowTheContract()
         {
@@ -67,7 +67,7 @@ namespace Telralia.Tests
             Assert.Equal(new[] { "Add:n", "Update:n", "Add:crash", "Remove:crash", "Add:keep", "Clear:" }, changes);
         }
 
-        // J15: Bind loads the stored properties (not [Ignore]) and writes changes back until UnBind.
+        // Bind loads the stored properties (not [Ignore]) and writes changes back until UnBind.
         [Fact]
         public void Settings_Bind_LoadsAndWritesBackUntilUnBind()
         {

@@ -119,7 +119,7 @@ namespace Telralia.Tests
             return analytics;
         }
 
-        // J12/J13: the answer comes back parsed: as is for string, JSON otherwise, default when empty or not JSON.
+        // The answer comes back parsed: as is for string, JSON otherwise, default when empty or not JSON.
         [Fact]
         public async Task RestService_ReturnsTheBodyParsed()
         {
@@ -135,7 +135,7 @@ namespace Telralia.Tests
             }
         }
 
-        // J13: exceptions tracked on several threads while sends take the queue all go out, each once.
+        // Exceptions tracked on several threads while sends take the queue all go out, each once.
         [Fact]
         public void Exceptions_FromSeveralThreads_AllSentOnce()
         {
@@ -159,7 +159,7 @@ namespace Telralia.Tests
             Assert.Equal(10000, posted.Count);
         }
 
-        // J12: with tracking off nothing is queued.
+        // With tracking off nothing is queued.
         [Fact]
         public void Track_WithTrackingOff_QueuesNothing()
         {
@@ -170,7 +170,7 @@ namespace Telralia.Tests
             Assert.Empty(analytics.Queued);
         }
 
-        // J16: a registered view-model property change and a registered command's event record one hit each.
+        // A registered view-model property change and a registered command's event record one hit each.
         [Fact]
         public void RegisteredPropertyAndCommand_EachRecordOneHit()
         {
@@ -192,7 +192,7 @@ namespace Telralia.Tests
 
     public class AnalyticsCompressionTests
     {
-        // J16: gzip both ways.
+        // Gzip both ways.
         [Fact]
         public void Zip_CompressThenDecompress_GivesTheText()
         {

@@ -6,7 +6,7 @@ namespace Telralia.Tests
 {
     public class ErrorHandlerTests
     {
-        // J10: without a debugger attached nothing is rethrown, fatal or not.
+        // Without a debugger attached nothing is rethrown, fatal or not.
         [Fact]
         public void HandleException_WithoutDebugger_DoesNotRethrow()
         {

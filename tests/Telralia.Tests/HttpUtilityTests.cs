@@ -7,7 +7,7 @@ namespace Telralia.Tests
 {
     public class HttpUtilityTests
     {
-        // J9: '?' stripped, %xx decoded, keys case-insensitive and repeatable, trailing '&' entry.
+        // '?' stripped, %xx decoded, keys case-insensitive and repeatable, trailing '&' entry.
         [Fact]
         public void ParseQueryString_DecodesAndKeepsRepeatedKeys()
         {

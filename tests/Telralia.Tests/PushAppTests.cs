@@ -28,7 +28,7 @@ namespace Telralia.Tests
 
         private string[] ShopRequests => Server.Arrivals.Where(a => a.Path.EndsWith("AddDeviceToken.php")).Select(a => a.Path + "?" + string.Join("&", a.Query.Select(q => q.Key + "=" + q.Value))).ToArray();
 
-        // J2: the Firebase token goes, signed, to the push backend; its identifier is stored.
+        // The Firebase token goes, signed, to the push backend; its identifier is stored.
         [Fact]
         public void Launch_RegistersToken_AndStoresIdentifier()
         {
@@ -41,7 +41,7 @@ namespace Telralia.Tests
             Assert.Contains(Settings.Get<string>("DeviceToken"), registration.Response);
         }
 
-        // J2 error paths: empty token, missing sender id, a refused signature, a registration handler.
+        // Error paths: empty token, missing sender id, a refused signature, a registration handler.
         [Fact]
         public async Task Registration_ErrorPaths()
         {
@@ -64,7 +64,7 @@ namespace Telralia.Tests
             Assert.Equal(before, Server.Arrivals.Length);
         }
 
-        // J3: both senders send the stored token for the member to the shop, then remove it.
+        // Both senders send the stored token for the member to the shop, then remove it.
         [Fact]
         public void SendDeviceToken_ReachesShop_ThenRemovesToken()
         {
@@ -89,7 +89,7 @@ namespace Telralia.Tests
             Assert.Equal(2, ShopRequests.Length);
         }
 
-        // J4: with the app's handler the notification is posted and, the page having focus,
+        // With the app's handler the notification is posted and, the page having focus,
         // published; SingleNotification reuses id 1; without a handler the plugin posts it.
         [Fact]
         public void ReceivedPush_IsPostedAndPublished()
@@ -111,7 +111,7 @@ namespace Telralia.Tests
             Assert.Single(published);
         }
 
-        // J4: each notification, from the plugin's sender or the app's, opens its own message when tapped.
+        // Each notification, from the plugin's sender or the app's, opens its own message when tapped.
         [Fact]
         public void Notifications_EachOpenTheirOwnMessage()
         {

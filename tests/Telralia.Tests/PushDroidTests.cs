@@ -41,7 +41,7 @@ namespace Telralia.Tests
     [Collection(AndroidHost.Name)]
     public class PushDroidTests : AndroidHostTest
     {
-        // J17: "message" becomes the text, other keys parameters; the JSON form round-trips.
+        // "message" becomes the text, other keys parameters; the JSON form round-trips.
         [Fact]
         public void ParseRemoteMessage_SplitsMessageFromParameters_AndJsonRoundTrips()
         {
@@ -56,7 +56,7 @@ namespace Telralia.Tests
             Assert.Equal(("Hi", 1000L, "/a"), (back.Message, back.SentTime.Value, back.Parameters["url"].ToString()));
         }
 
-        // J18: below API 16 the compat builder (always a sound); API 17+ hides an unknown time;
+        // Below API 16 the compat builder (always a sound); API 17+ hides an unknown time;
         // API 21+ adds the default sound and the app label as group.
         [Theory]
         [InlineData(15, true, true, null)]
@@ -76,7 +76,7 @@ namespace Telralia.Tests
             Assert.Equal((sound, showWhen, group), (notification.Sound != null, notification.ShowWhen, notification.Group));
         }
 
-        // J18: persistent notifications are ongoing, have no tap action and show the sent time.
+        // Persistent notifications are ongoing, have no tap action and show the sent time.
         [Theory]
         [InlineData(15)]
         [InlineData(21)]
@@ -91,7 +91,7 @@ namespace Telralia.Tests
             Assert.Equal((1234L, true), (notification.When, notification.ShowWhen));
         }
 
-        // J19: a caller arriving while setup runs waits, is released after it, and setup runs once;
+        // A caller arriving while setup runs waits, is released after it, and setup runs once;
         // so do two pushes the messaging service gets meanwhile, both handed on.
         [Fact]
         public async Task SafeEnsureInitialized_RunsSetupOnce_ReleasingWaiters()
@@ -149,7 +149,7 @@ namespace Telralia.Tests
             }
         }
 
-        // J20: available -> true; user-resolvable -> error dialog; otherwise the activity finishes.
+        // Available -> true; user-resolvable -> error dialog; otherwise the activity finishes.
         [Theory]
         [InlineData(ConnectionResult.Success, true, false, false)]
         [InlineData(ConnectionResult.ServiceVersionUpdateRequired, false, true, false)]
@@ -169,7 +169,7 @@ namespace Telralia.Tests
             Assert.False(GooglePlayServiceHelper.CheckDeviceForPlayServices(null));
         }
 
-        // J21: the refreshed token is logged.
+        // The refreshed token is logged.
         [Fact]
         public void OnTokenRefresh_LogsTheToken()
         {

@@ -12,7 +12,7 @@ namespace Telralia.Tests
     [Collection(AndroidHost.Name)]
     public class SettingsAppTests : AndroidHostTest
     {
-        // J22: the app's ISettings (002's plugin: shared preferences and 007's serializer) stores
+        // The app's ISettings (002's plugin: shared preferences and 007's serializer) stores
         // values, reads them back or the default, and removes them.
         [Fact]
         public void AppSettings_StoreReadWithDefaultsAndRemove()

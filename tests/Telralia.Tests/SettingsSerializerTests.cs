@@ -10,7 +10,7 @@ namespace Telralia.Tests
     {
         private readonly SettingsSerializer _serializer = new SettingsSerializer();
 
-        // J22: strings as is, numbers invariant under any culture, other types as JSON.
+        // Strings as is, numbers invariant under any culture, other types as JSON.
         [Fact]
         public void Values_RoundTrip_UnderAnotherCulture()
         {

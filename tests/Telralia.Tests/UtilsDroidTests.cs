@@ -42,7 +42,7 @@ namespace Telralia.Tests
         private static bool[] CheckedStates(ViewGroup group)
             => Enumerable.Range(0, group.ChildCount).Select(i => ((RadioButton)group.GetChildAt(i)).Checked).ToArray();
 
-        // J27: outer corners rounded (R, 5dp) and inner ones nearly square (r, 0.1dp), per child.
+        // Outer corners rounded (R, 5dp) and inner ones nearly square (r, 0.1dp), per child.
         [Theory]
         [InlineData(Orientation.Horizontal, new[] { "RRrrrrRR", "rrrrrrrr", "rrRRRRrr" })]
         [InlineData(Orientation.Vertical, new[] { "RRRRrrrr", "rrrrrrrr", "rrrrRRRR" })]
@@ -61,7 +61,7 @@ namespace Telralia.Tests
             }
         }
 
-        // J27: colours and border from the part's resources; children overlap by the border.
+        // Colours and border from the part's resources; children overlap by the border.
         [Fact]
         public void UpdateBackground_TakesResourceColoursAndBorder_AndOverlapsChildren()
         {
@@ -77,7 +77,7 @@ namespace Telralia.Tests
                 (text.GetColorForState(new[] { State.StateChecked }, 0), text.DefaultColor, text.GetColorForState(new[] { State.StatePressed }, 0)));
         }
 
-        // J27: XML attributes override the resources; unset ones and "@color/" refer to them.
+        // XML attributes override the resources; unset ones and "@color/" refer to them.
         [Fact]
         public void Constructor_WithAttributes_OverridesResources()
         {
@@ -92,7 +92,7 @@ namespace Telralia.Tests
             Assert.Equal(-3, ((LinearLayout.LayoutParams)group.GetChildAt(0).LayoutParameters).BottomMargin);
         }
 
-        // J28: a selection checks that button alone; -1 and one past the end check none.
+        // A selection checks that button alone; -1 and one past the end check none.
         [Theory]
         [InlineData(1, new[] { false, true, false })]
         [InlineData(-1, new[] { false, false, false })]
@@ -123,7 +123,7 @@ namespace Telralia.Tests
             Assert.Equal(group.GetChildAt(2).Id, group.CheckedRadioButtonId);
         }
 
-        // J28: a check made while a selection is applied gives way to that selection.
+        // A check made while a selection is applied gives way to that selection.
         [Theory]
         [InlineData(2, new[] { false, false, true }, 102)]
         [InlineData(3, new[] { false, false, false }, -1)]
@@ -140,7 +140,7 @@ namespace Telralia.Tests
             Assert.Equal(checkedId, group.CheckedRadioButtonId);
         }
 
-        // J28: a colour change rebuilds the backgrounds once.
+        // A colour change rebuilds the backgrounds once.
         [Fact]
         public void ExtendedBindable_CheckedColour_RebuildsBackgroundsOnChange()
         {
@@ -156,7 +156,7 @@ namespace Telralia.Tests
             Assert.Equal(Red.ToArgb(), Drawables(group.GetChildAt(1)).Checked.Color.DefaultColor);
         }
 
-        // J28: -1 while none is checked; a first check of child 0 is reported.
+        // -1 while none is checked; a first check of child 0 is reported.
         [Fact]
         public void Bindable_SelectedSegment_BothWays()
         {
@@ -173,7 +173,7 @@ namespace Telralia.Tests
             Assert.Equal(new[] { false, false, true }, CheckedStates(group));
         }
 
-        // J28: -1 and past the end check none; checking the same child afterwards selects it again.
+        // -1 and past the end check none; checking the same child afterwards selects it again.
         [Theory]
         [InlineData(-1)]
         [InlineData(3)]
@@ -189,7 +189,7 @@ namespace Telralia.Tests
             Assert.Equal(1, bindable.SelectedSegment);
         }
 
-        // J29: a click selects its button: tinted rounded background, selected text colour, raised;
+        // A click selects its button: tinted rounded background, selected text colour, raised;
         // the control's background colour stays through a new corner radius.
         [Fact]
         public void SegmentedControl_Click_SelectsTintsAndRaises()
@@ -215,7 +215,7 @@ namespace Telralia.Tests
             Assert.Equal((Red.ToArgb(), 8f), (control.Background.Tint.Value, ((GradientDrawable)control.Background).CornerRadius));
         }
 
-        // J30: HTML shown as spanned text, on both sides of API 24.
+        // HTML shown as spanned text, on both sides of API 24.
         [Theory]
         [InlineData(23)]
         [InlineData(24)]
@@ -230,7 +230,7 @@ namespace Telralia.Tests
             Assert.IsAssignableFrom<ISpanned>(view.TextFormatted);
         }
 
-        // J30: Color filters at once; ColorAnimated animates (one view fetch per frame) to the new colour.
+        // Color filters at once; ColorAnimated animates (one view fetch per frame) to the new colour.
         [Fact]
         public void ReplaceImageColor_SetsOrAnimatesTheFilter()
         {
@@ -250,7 +250,7 @@ namespace Telralia.Tests
             Assert.Equal(frames + 1, fetches);
         }
 
-        // J30: the height follows the animation linearly; ChangeDirection swaps start and target.
+        // The height follows the animation linearly; ChangeDirection swaps start and target.
         [Fact]
         public void ResizeHeight_InterpolatesAndReverses()
         {

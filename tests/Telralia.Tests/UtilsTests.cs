@@ -16,7 +16,7 @@ namespace Telralia.Tests
     [Collection("Mvx")]
     public class UtilsTests
     {
-        // J23: the navigation modes, and TryGetData false for missing, default or unconvertible.
+        // The navigation modes, and TryGetData false for missing, default or unconvertible.
         [Fact]
         public void BundleHelpers_SetModes_AndTryGetData()
         {
@@ -35,7 +35,7 @@ namespace Telralia.Tests
             Assert.False(bundle.TryGetData("missing", out string _));
         }
 
-        // J24: #RGB, #RRGGBB and #AARRGGBB parse; other lengths throw.
+        // #RGB, #RRGGBB and #AARRGGBB parse; other lengths throw.
         [Fact]
         public void ColorHelpers_ParseAndTransform()
         {
@@ -53,7 +53,7 @@ namespace Telralia.Tests
             Assert.Equal(255, color.MakeTransparent(300).A);
         }
 
-        // J25: the stream's bytes from its current position.
+        // The stream's bytes from its current position.
         [Fact]
         public async Task ToBase64Async_ReadsFromPosition()
         {
@@ -61,7 +61,7 @@ namespace Telralia.Tests
             Assert.Equal(Convert.ToBase64String(new byte[] { 3, 4 }), await StreamUtils.ToBase64Async(stream));
         }
 
-        // J26: the locator builds the view model with its services from the container.
+        // The locator builds the view model with its services from the container.
         [Fact]
         public void ConstructViewModel_InjectsServices()
         {

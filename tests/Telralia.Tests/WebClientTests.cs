@@ -45,7 +45,7 @@ namespace Telralia.Tests
             return received;
         }
 
-        // J8: the request goes to BaseUrl + url with its JSON body and token; the answer parses.
+        // The request goes to BaseUrl + url with its JSON body and token; the answer parses.
         [Fact]
         public async Task PostAndGet_SendToBaseUrl_AndParseResult()
         {
