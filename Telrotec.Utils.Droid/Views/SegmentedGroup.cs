@@ -131,7 +131,7 @@ namespace Telrotec.Utils.Droid.Views
         /// <summary>
         /// Holds pixels, because GetDimension already converts from the resource unit.
         /// </summary>
-        private int mMarginDp;
+        private int mBorderWidthPx;
         private LayoutSelector mLayoutSelector;
         private Color mCheckedTextColor = Color.White;
         private Color mUncheckedTextColor = Color.LightGray;
@@ -145,7 +145,7 @@ namespace Telrotec.Utils.Droid.Views
         {
             mCheckedColor = new Color(ContextCompat.GetColor(context, Resource.Color.radio_button_selected_color));
             mUncheckedColor = new Color(ContextCompat.GetColor(context, Resource.Color.radio_button_unselected_color));
-            mMarginDp = (int) this.Resources.GetDimension(Resource.Dimension.radio_button_stroke_border);
+            mBorderWidthPx = (int) this.Resources.GetDimension(Resource.Dimension.radio_button_stroke_border);
             mCornerRadius = this.Resources.GetDimension(Resource.Dimension.radio_button_conner_radius);
             mLayoutSelector = new LayoutSelector(this, mCornerRadius);
         }
@@ -158,7 +158,7 @@ namespace Telrotec.Utils.Droid.Views
         {
             mCheckedColor = new Color(ContextCompat.GetColor(this.Context, Resource.Color.radio_button_selected_color));
             mUncheckedColor = new Color(ContextCompat.GetColor(this.Context, Resource.Color.radio_button_unselected_color));
-            mMarginDp = (int) this.Resources.GetDimension(Resource.Dimension.radio_button_stroke_border);
+            mBorderWidthPx = (int) this.Resources.GetDimension(Resource.Dimension.radio_button_stroke_border);
             mCornerRadius = this.Resources.GetDimension(Resource.Dimension.radio_button_conner_radius);
             InitAttrs(attrs);
             mLayoutSelector = new LayoutSelector(this, mCornerRadius);
@@ -199,7 +199,7 @@ namespace Telrotec.Utils.Droid.Views
 
             try
             {
-                mMarginDp = (int) a.GetDimension(Resource.Styleable.SegmentedGroup_sc_border_width, this.Resources.GetDimension(Resource.Dimension.radio_button_stroke_border));
+                mBorderWidthPx = (int) a.GetDimension(Resource.Styleable.SegmentedGroup_sc_border_width, this.Resources.GetDimension(Resource.Dimension.radio_button_stroke_border));
                 mCornerRadius = a.GetDimension(Resource.Styleable.SegmentedGroup_sc_corner_radius, this.Resources.GetDimension(Resource.Dimension.radio_button_conner_radius));
                 mCheckedColor = a.GetColor(Resource.Styleable.SegmentedGroup_sc_checked_background_color, ContextCompat.GetColor(this.Context, Resource.Color.radio_button_selected_color));
                 mUncheckedColor = a.GetColor(Resource.Styleable.SegmentedGroup_sc_unchecked_background_color, ContextCompat.GetColor(this.Context, Resource.Color.radio_button_unselected_color));
@@ -247,11 +247,11 @@ namespace Telrotec.Utils.Droid.Views
                     // A negative margin the size of the border makes neighbours overlap by one
                     // stroke. With a 2 px border, the shared edge shows one 2 px line instead of 4
                     // px.
-                    newParams.SetMargins(0, 0, -mMarginDp, 0);
+                    newParams.SetMargins(0, 0, -mBorderWidthPx, 0);
                 }
                 else
                 {
-                    newParams.SetMargins(0, 0, 0, -mMarginDp);
+                    newParams.SetMargins(0, 0, 0, -mBorderWidthPx);
                 }
 
                 child.LayoutParameters = newParams;
@@ -297,10 +297,10 @@ namespace Telrotec.Utils.Droid.Views
             var drawableUnchecked = ContextCompat.GetDrawable(this.Context, unselected).Mutate();
 
             ((GradientDrawable) drawableChecked).SetColor(mCheckedColor);
-            ((GradientDrawable) drawableChecked).SetStroke(mMarginDp, mCheckedColor);
+            ((GradientDrawable) drawableChecked).SetStroke(mBorderWidthPx, mCheckedColor);
 
             ((GradientDrawable) drawableUnchecked).SetColor(mUncheckedColor);
-            ((GradientDrawable) drawableUnchecked).SetStroke(mMarginDp, mCheckedColor);
+            ((GradientDrawable) drawableUnchecked).SetStroke(mBorderWidthPx, mCheckedColor);
 
             ((GradientDrawable) drawableChecked).SetCornerRadii(this.mLayoutSelector.GetChildRadii(view));
             ((GradientDrawable) drawableUnchecked).SetCornerRadii(this.mLayoutSelector.GetChildRadii(view));
